@@ -848,7 +848,7 @@ namespace WGFMU_SAMPLE_Lib
             // level after it may differ.
             int StatusCode = 0;
             // Errors from this method are prefixed with this string.
-            string FuncName = "CreateSinglePulseWaveform";
+            string FuncName = "CreateSingleFlashWaveform";
             double PreBaseTime = 0;
             double PreTopTime = 0;
             double TopTime = 0;

@@ -777,6 +777,32 @@ namespace WGFMU_SAMPLE_Lib
 
 		//******************************************************************************************
 		/// <summary>
+		/// Ask the user for the file to save to, starting in the folder chosen last time
+		/// </summary>
+		/// <param name="FileType">"TEXT": text files (*.txt)</param>
+		/// <param name="FileName">the chosen file, or "" when the dialog was cancelled</param>
+		//******************************************************************************************
+
+		private void GetSaveFileName(string FileType, out string FileName)
+		{
+			SaveFileDialog Dialog = new SaveFileDialog();
+
+			FileName = "";
+			if(FileType == "TEXT")
+			{
+				Dialog.Filter = "Text files (*.txt)|*.txt";
+			}
+			Dialog.InitialDirectory = SaveFileInitialDirectory;
+			if(Dialog.ShowDialog() == DialogResult.OK)
+			{
+				FileName = Dialog.FileName;
+				SaveFileInitialDirectory = Path.GetDirectoryName(FileName);
+			}
+			Dialog.Dispose();
+		}
+
+		//******************************************************************************************
+		/// <summary>
 		/// Create a staircase sweep source by using WGFMU.createPattern, WGFMU.addVector and WGFMU.createMergedPattern functions
 		/// </summary>
 		/// <param name="MeasEnable"> 1: set the sweep measurement event to the pattern</param>

@@ -1033,7 +1033,71 @@ namespace WGFMU_SAMPLE_Lib
 
         #endregion
 
+        #region "Public Properties"
+
+        /// <summary>
+        /// VISA interface name of the instrument, for example "GPIB0". Set before Init.
+        /// </summary>
+        public string VisaInterfaceId
+        {
+            get { return VisaId; }
+            set { VisaId = value; }
+        }
+
+        /// <summary>
+        /// GPIB address of the instrument, for example 17. Set before Init.
+        /// </summary>
+        public Int32 InstrumentGpibAddress
+        {
+            get { return GpibAddress; }
+            set { GpibAddress = value; }
+        }
+
+        /// <summary>
+        /// 1 = Init opens the session to the instrument, any other value = offline.
+        /// </summary>
+        public Int32 OnLineMode
+        {
+            get { return OnLine; }
+            set { OnLine = value; }
+        }
+
+        /// <summary>
+        /// 1 = Init opens the WGFMU log file, WgfmuLog.txt next to the executable.
+        /// </summary>
+        public Int32 LogFileEnable
+        {
+            get { return LogEnable; }
+            set { LogEnable = value; }
+        }
+
+        /// <summary>
+        /// Channel IDs read from the instrument by an online Init.
+        /// </summary>
+        public int[] ChannelIds
+        {
+            get { return ChannelIdList; }
+        }
+
+        /// <summary>
+        /// Module of each slot ("model,revision") read from the instrument by an online Init.
+        /// </summary>
+        public String[] Modules
+        {
+            get { return ModuleList; }
+        }
+
+        #endregion
+
         #region "Private Variables"
+
+        //Status codes of this library, apart from the WGFMU library's own codes
+        public const Int32 GENERAL_EXCEPTION_ERROR = -9999;
+        public const Int32 WGFMU_SAMPLE_LIB_ERROR = -9998;
+        //Length of the pattern and event name buffers handed to getMeasureEvents
+        private const Int32 PATTERN_NAME_MAX = 256;
+        //Status that getStatus reports once the sequence has completed
+        private const Int32 MEAS_ITERATION_NUM_MAX = 10000;
 
         //性能記録用
         private System.Diagnostics.Stopwatch ExecTimer = new System.Diagnostics.Stopwatch();
@@ -1061,6 +1125,7 @@ namespace WGFMU_SAMPLE_Lib
         /// </summary>
         StringBuilder ErrMsg = new StringBuilder();
         private String[] ModuleList = new String[10];
+        private int[] ChannelIdList = new int[0];
 
         private String SaveFileInitialDirectory = "";
 

@@ -901,5 +901,14 @@ int           Size,
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
+
+        /// <summary>
+        /// Formats a value in scientific notation without trailing zeros in the mantissa, whatever
+        /// the culture. For example 1.5e-6 gives "1.5E-06" and 0 gives "0E+00".
+        /// </summary>
+        private string DoubleToTrimedString(double Value)
+        {
+            return Value.ToString("0.###############E+00", System.Globalization.CultureInfo.InvariantCulture);
+        }
     }
 }

@@ -1117,9 +1117,8 @@ namespace WGFMU_SAMPLE_Lib
                         TerminationDelay1 = 0;
                     }
 
-                    // This formula uses the signed OutputSequenceDelay and leaves out PulseDelay,
-                    // unlike the single-sweep version.
-                    SetupTime1 = InitHold + InitToBaseTransient + OutputSequenceDelay + Hold;
+                    // As in the single sweep, the first sampling slot starts at the first pulse.
+                    SetupTime1 = InitHold1 + InitToBaseTransient1 + Hold1 + PulseDelay;
 
                     MeasDelay1 = MeasDelay;
                     AveragingTime1 = AveragingTime;
@@ -1571,9 +1570,9 @@ namespace WGFMU_SAMPLE_Lib
                     MeasDelay1 = MeasDelay;
                     AveragingTime1 = AveragingTime;
 
-                    // The first Rev sample is at DualSweepDelay. PulseDelay is not added here,
-                    // unlike in CreatePulseSweepSource.
-                    SetupTime1 = DualSweepDelay;
+                    // The first Rev sample is DualSweepDelay plus PulseDelay after the Rev pattern
+                    // begins, as in CreatePulseSweepSource.
+                    SetupTime1 = DualSweepDelay + PulseDelay;
                     InitHold1 = 0;
                     InitToBaseTransient1 = 0;
                     BaseV1 = PulseBase;

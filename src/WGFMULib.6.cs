@@ -377,9 +377,7 @@ namespace WGFMU_SAMPLE_Lib
 
 			try
 			{
-				// The status returned by exportAscii is not captured, so Status stays 0 and this
-				// check never throws. Only exceptions reach the handlers below.
-				WGFMU.exportAscii(FileName);
+				Status = WGFMU.exportAscii(FileName);
 				if(Status != 0) 
 				{
 					throw new WGFMULibException(Status,"");

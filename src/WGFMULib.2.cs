@@ -282,7 +282,7 @@ namespace WGFMU_SAMPLE_Lib
         public void RetrieveResults(ref int[] ChannelList)
         {
             int Status = 0;
-            string FunctionName = "RetrieveResultsByChannelRealTime";
+            string FunctionName = "RetrieveResults";
 
             int i;
             int[] DataSize = new int[ChannelList.Length];

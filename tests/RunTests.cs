@@ -147,4 +147,31 @@ public class RunTests : TestBase
         Assert.Equal(new[] { "<Results>", " ,P:0:0 Value,P:0:1 Value,", "Time (s),2E-04,1.2E-03,",
             "1E-04,2E-01,2E-01,", "2E-04,3E-01,3E-01,", "5E-04,6E-01,6E-01,", "</Results>" }, Read("nbti.csv"));
     }
+
+    [Fact]
+    public void AbortEndsTheLiveRunWithTheSamplesTakenSoFar()
+    {
+        Online(101);
+        Lib.CreateDcWaveForm("DC", 1, 10);
+        Lib.SetSamplingMeasEvent("DC", "M", 0, 1e-2, 1000, 1e-3, 0, 12000);
+        Lib.AddSequence(101, "DC", 1);
+        Lib.ExecuteMeasurement();
+        System.Windows.Forms.Timer Clock = new System.Windows.Forms.Timer { Interval = 700 };
+        Clock.Tick += delegate
+        {
+            Clock.Stop();
+            Window<WGFMU_PROGRESS>(null).Controls.OfType<System.Windows.Forms.Button>().Single().PerformClick();
+        };
+        Clock.Start();
+        Lib.RetrieveResultsByChannelRealTime(ref Channel101, Path.Combine(Dir, "run.csv"));
+
+        int Taken = Read("run_Channel101.csv").Length;
+        Assert.InRange(Taken, 1, 500);
+        Assert.Equal(Taken + 3, Read("run.csv").Length);
+        double Elapsed = 0, Later = 0, Total = 0;
+        Lib.GetTimeInfo(ref Elapsed, ref Total);
+        Thread.Sleep(100);
+        Lib.GetTimeInfo(ref Later, ref Total);
+        Assert.Equal(Elapsed, Later);
+    }
 }

@@ -48,9 +48,7 @@ public class RunTests : TestBase
     public void RetrieveResultsWaitsForTheWholeRun()
     {
         Online(101);
-        Lib.CreateDcWaveForm("DC", 1, 5e-2);
-        Lib.SetSamplingMeasEvent("DC", "M", 0, 1e-2, 5, 1e-3, 0, 12000);
-        Lib.AddSequence(101, "DC", 1);
+        Dc(101, 1, 5e-2, 1e-2, 5);
         Lib.ExecuteMeasurement();
         Lib.RetrieveResults(ref Channel101);
         double Elapsed = 0, Total = 0;
@@ -67,9 +65,7 @@ public class RunTests : TestBase
         RampOn101(1);
         Lib.SetupChannel(102, 2000, 3000, 4000, 6001, 5001, 1, 0);
         Lib.ConnectChannesl(102, 1);
-        Lib.CreateDcWaveForm("DC", 2, 1e-3);
-        Lib.SetSamplingMeasEvent("DC", "M", 0, 1e-4, 5, 1e-5, 0, 12000);
-        Lib.AddSequence(102, "DC", 1);
+        Dc(102, 2, 1e-3, 1e-4, 5);
         Lib.ExecuteMeasurement();
         int[] Channels = { 101, 102 };
         Lib.RetrieveResultsByChannelRealTime(ref Channels, Path.Combine(Dir, "run.csv"));
@@ -89,16 +85,14 @@ public class RunTests : TestBase
     public void EventTableHasOneEntryPerOccurrence()
     {
         RampOn101(2);
-        Lib.CreateDcWaveForm("DC", 1, 1e-3);
-        Lib.SetSamplingMeasEvent("DC", "C", 0, 1e-4, 4, 1e-5, 0, 12000);
-        Lib.AddSequence(101, "DC", 1);
+        Dc(101, 1, 1e-3, 1e-4, 4);
         string[][] Patterns, Events;
         int[][] Cycles, Counts, Offsets, Sizes;
         double[][] Loops;
         Lib.GetEventsInfo(ref Channel101, out Patterns, out Events, out Cycles, out Loops, out Counts, out Offsets, out Sizes);
 
         Assert.Equal(new[] { "P", "P", "P", "P", "DC" }, Patterns[0]);
-        Assert.Equal(new[] { "A", "B", "A", "B", "C" }, Events[0]);
+        Assert.Equal(new[] { "A", "B", "A", "B", "M" }, Events[0]);
         Assert.Equal(new[] { 0, 0, 0, 0, 1 }, Cycles[0]);
         Assert.Equal(new[] { 0.0, 0, 1, 1, 0 }, Loops[0]);
         Assert.Equal(new[] { 0, 1, 0, 1, 0 }, Counts[0]);
@@ -152,9 +146,7 @@ public class RunTests : TestBase
     public void AbortEndsTheLiveRunWithTheSamplesTakenSoFar()
     {
         Online(101);
-        Lib.CreateDcWaveForm("DC", 1, 10);
-        Lib.SetSamplingMeasEvent("DC", "M", 0, 1e-2, 1000, 1e-3, 0, 12000);
-        Lib.AddSequence(101, "DC", 1);
+        Dc(101, 1, 10, 1e-2, 1000);
         Lib.ExecuteMeasurement();
         System.Windows.Forms.Timer Clock = new System.Windows.Forms.Timer { Interval = 700 };
         Clock.Tick += delegate

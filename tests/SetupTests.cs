@@ -117,9 +117,7 @@ public class SetupTests : TestBase
         Online();
         Lib.SetupChannel(101, 2000, 3000, 4001, 6001, 5001, 1, 1e-9);
         Lib.UpdateChannel(101);
-        Lib.CreateDcWaveForm("DC", 1, 1e-3);
-        Lib.SetSamplingMeasEvent("DC", "M", 0, 1e-4, 3, 1e-5, 1e-4, 12000);
-        Lib.AddSequence(101, "DC", 1);
+        Dc(101, 1, 1e-3, 1e-4, 3);
         Lib.ConnectChannesl(101, 1);
         Lib.ConnectChannesl(101, 2);
         Lib.ExecuteMeasurement();

@@ -42,6 +42,14 @@ public abstract class TestBase : IDisposable
         }
     }
 
+    // A DC pattern "DC" on the channel, sampled Points times Interval apart from its start.
+    protected void Dc(int Channel, double Volts, double Duration, double Interval, int Points)
+    {
+        Lib.CreateDcWaveForm("DC", Volts, Duration);
+        Lib.SetSamplingMeasEvent("DC", "M", 0, Interval, Points, Interval / 10, 0, 12000);
+        Lib.AddSequence(Channel, "DC", 1);
+    }
+
     protected static void Fails(int Status, string Message, Action Call)
     {
         WGFMULibException e = Assert.Throws<WGFMULibException>(() => Call());

@@ -787,10 +787,8 @@ public static class WGFMU
     }
 
     // The channel's output at a time, interpolated along its waveform.
-    private static double Measure(Channel Ch, double Time)
+    private static double Measure(Channel Ch, List<double> Times, List<double> Levels, double Time)
     {
-        List<double> Times = new List<double>(), Levels = new List<double>();
-        Waveform(Ch, Times, Levels);
         double Voltage = Levels.Count > 0 ? Levels[Levels.Count - 1] : Ch.DcVoltage;
         for (int i = 0; i < Times.Count - 1; i++)
         {
@@ -811,9 +809,11 @@ public static class WGFMU
         }
         Channel Ch = Channels[channelId];
         CopyOut(MeasureTimes(Ch).Take(TakenCount(Ch, Occurrences(Ch))).ToList(), offset, ref size, time);
+        List<double> Times = new List<double>(), Levels = new List<double>();
+        Waveform(Ch, Times, Levels);
         for (int i = 0; i < size; i++)
         {
-            value[i] = Measure(Ch, time[i]);
+            value[i] = Measure(Ch, Times, Levels, time[i]);
         }
         return 0;
     }

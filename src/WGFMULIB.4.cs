@@ -531,9 +531,6 @@ namespace WGFMU_SAMPLE_Lib
                                     S = "";
                                     streamWriter.Write(S);
                                     streamWriter.Write(",");
-                                    S = "";
-                                    streamWriter.Write(S);
-                                    streamWriter.Write(",");
                                 }
                             }
 

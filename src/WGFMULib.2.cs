@@ -277,17 +277,17 @@ namespace WGFMU_SAMPLE_Lib
 
         /// <summary>
         /// Waits for the whole run to finish, then reads every channel's results in one call per
-        /// channel, from offset 0.
+        /// channel, from offset 0, into jagged arrays, one inner array per channel.
         /// </summary>
-        public void RetrieveResults(ref int[] ChannelList)
+        public void RetrieveResults(ref int[] ChannelList, out double[][] Time, out double[][] Value)
         {
             int Status = 0;
             string FunctionName = "RetrieveResults";
 
             int i;
             int[] DataSize = new int[ChannelList.Length];
-            double[][] Time = new double[ChannelList.Length][];
-            double[][] Value = new double[ChannelList.Length][];
+            Time = new double[ChannelList.Length][];
+            Value = new double[ChannelList.Length][];
             int[] ValueIndex = new int[ChannelList.Length];
             int[] ValueStatus = new int[ChannelList.Length];
             int[] Status_Flag = new int[ChannelList.Length];
@@ -610,9 +610,6 @@ namespace WGFMU_SAMPLE_Lib
                                 }
                                 else
                                 {
-                                    tmp = "";
-                                    sw.Write(tmp);
-                                    sw.Write(",");
                                     tmp = "";
                                     sw.Write(tmp);
                                     sw.Write(",");

@@ -1130,6 +1130,8 @@ namespace WGFMU_SAMPLE_Lib
                     if (MeasEnable == 1)
                     {
                         SetSweepMeasEvent(PatternName1, MeasEventName1, SetupTime1, StepNum1, MeasDelay1, AveragingTime1, PulsePeriod - MeasDelay - AveragingTime, RawData);
+
+                        MeasOrigin = SetupTime1;
                     }
 
 

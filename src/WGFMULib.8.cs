@@ -224,13 +224,7 @@ namespace WGFMU_SAMPLE_Lib
                             {
                                 log_base = 0.04;
                             }
-                            // This value is only kept when SecondSamplingPoints is 1 or less;
-                            // otherwise the next line overwrites it.
-                            SourceFromInitToEventSelf = MeasDelay + AveragingTime;
-                            if (SecondSamplingPoints > 1)
-                            {
-                                SourceFromInitToEventSelf = SecondMeasOrigin + SecondMeasDelay + SecondInitialInterval * (Math.Pow(Base, log_base * (SecondSamplingPoints - 1)) - 1) + SecondAveragingTime;
-                            }
+                            SourceFromInitToEventSelf = SecondMeasOrigin + SecondMeasDelay + SecondInitialInterval * (Math.Pow(Base, log_base * (SecondSamplingPoints - 1)) - 1) + SecondAveragingTime;
                         }
                     }
 
@@ -296,9 +290,7 @@ namespace WGFMU_SAMPLE_Lib
                             {
                                 log_base = 0.04;
                             }
-                            // This value is always overwritten on the next line. Unlike the
-                            // SourceType 0 branch, this path does not guard the
-                            // SecondSamplingPoints > 1 case.
+                            // This value is always overwritten on the next line.
                             SourceFromInitToEventSelf = MeasDelay + AveragingTime;
                             SourceFromInitToEventSelf = SecondMeasOrigin + SecondMeasDelay + SecondInitialInterval * (Math.Pow(Base, log_base * (SecondSamplingPoints - 1)) - 1) + SecondAveragingTime;
                         }
@@ -658,6 +650,7 @@ namespace WGFMU_SAMPLE_Lib
                         //エラーメッセージが存在しない時の表示処理
                         throw new WGFMULibException(WGFMU_SAMPLE_LIB_ERROR, "");
                     }
+                    MeasOrigin = pMeasOrigin;
                 }
                 else if (SourceType == 1)
                 {
@@ -777,6 +770,7 @@ namespace WGFMU_SAMPLE_Lib
                         //エラーメッセージが存在しない時の表示処理
                         throw new WGFMULibException(WGFMU_SAMPLE_LIB_ERROR, "");
                     }
+                    MeasOrigin = pMeasOrigin;
                 }
             }
             catch (WGFMULibException exception)
@@ -980,9 +974,6 @@ namespace WGFMU_SAMPLE_Lib
 
             try
             {
-                // The session is opened for every bias type, but on success it is only closed in
-                // the SMU branch.
-                gpib.Open(strAddress);
                 if ((BiasSourceType == 1))
                 {
                     //WGFMU
@@ -994,6 +985,7 @@ namespace WGFMU_SAMPLE_Lib
                 else if ((BiasSourceType == 2))
                 {
                     //SMU
+                    gpib.Open(strAddress);
                     //close the SMU channel
                     strCommand = "CL " + BiasSourceCh.ToString();
                     gpib.sendCmd(strCommand);

@@ -50,13 +50,15 @@ public class RunTests : TestBase
         Online(101);
         Dc(101, 1, 5e-2, 1e-2, 5);
         Lib.ExecuteMeasurement();
-        Lib.RetrieveResults(ref Channel101);
+        double[][] Times, Values;
+        Lib.RetrieveResults(ref Channel101, out Times, out Values);
         double Elapsed = 0, Total = 0;
         Lib.GetTimeInfo(ref Elapsed, ref Total);
         Assert.Equal(5e-2, Elapsed, 12);
+        Assert.Equal("0:1 10000:1 20000:1 30000:1 40000:1", Text(Times[0], Values[0]));
 
         int[] Unknown = { 301 };
-        Fails(-1, "RetrieveResults:getMeasureTimeSize: channel 301 does not exist", () => Lib.RetrieveResults(ref Unknown));
+        Fails(-1, "RetrieveResults:getMeasureTimeSize: channel 301 does not exist", () => Lib.RetrieveResults(ref Unknown, out Times, out Values));
     }
 
     [Fact]
@@ -121,7 +123,7 @@ public class RunTests : TestBase
         Lib.NBTIRetrieveResultsByEventRealTtime(ref Channel101, Path.Combine(Dir, "nbti.csv"));
         Assert.Equal(new[] { "6E-04,6.000000E-001" }, Read("nbti_B_0_0_1_101.csv"));
         Assert.Equal(new[] { "<Results>", " ,A:0:0:0 Value,B:0:0:1 Value,", "Time (s),2E-04,6E-04,",
-            "2E-04,2E-01,6E-01,", "3E-04,3E-01,,,", "</Results>" }, Read("nbti.csv"));
+            "2E-04,2E-01,6E-01,", "3E-04,3E-01,,", "</Results>" }, Read("nbti.csv"));
     }
 
     [Fact]
@@ -136,10 +138,12 @@ public class RunTests : TestBase
             "1E-04,2E-01,1.1E-03,2E-01,", "2E-04,3E-01,1.2E-03,3E-01,", "5E-04,6E-01,1.5E-03,6E-01,", "</Results>" }, Read("pat.csv"));
         Assert.Equal("1.1E-03", Window<DATAVIEW>("Channel 101").dataGridViewResult[2, 0].Value);
 
+        // A shorter block after them leaves one empty cell in the rows it has no sample for.
+        Dc(101, 1, 1e-3, 1e-4, 2);
         Lib.ExecuteMeasurement();
         Lib.NBTIRetrieveResultsByPatternRealTime(ref Channel101, Path.Combine(Dir, "nbti.csv"), 1e-4);
-        Assert.Equal(new[] { "<Results>", " ,P:0:0 Value,P:0:1 Value,", "Time (s),2E-04,1.2E-03,",
-            "1E-04,2E-01,2E-01,", "2E-04,3E-01,3E-01,", "5E-04,6E-01,6E-01,", "</Results>" }, Read("nbti.csv"));
+        Assert.Equal(new[] { "<Results>", " ,P:0:0 Value,P:0:1 Value,DC:1:0 Value,", "Time (s),2E-04,1.2E-03,2E-03,",
+            "1E-04,2E-01,2E-01,1E+00,", "2E-04,3E-01,3E-01,1E+00,", "5E-04,6E-01,6E-01,,", "</Results>" }, Read("nbti.csv"));
     }
 
     [Fact]

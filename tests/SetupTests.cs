@@ -154,6 +154,8 @@ public class SetupTests : TestBase
         Lib.ForceBias(1, 102, 1.5, 0);
         Lib.ExecuteMeasurement();
 
+        // A WGFMU channel bias needs no GPIB session, so a wrong VISA address does not matter.
+        Lib.VisaInterfaceId = "";
         Lib.StopBias(1, 102);
         Fails(-2, "ExecuteMeasurement():execute: channel 102 has a sequence but is not connected", () => Lib.ExecuteMeasurement());
     }

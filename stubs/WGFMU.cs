@@ -238,9 +238,10 @@ public static class WGFMU
 
     // ---- Channel settings ----
 
-    private static int SetChannel(string Function, int ChannelId, Action<Channel> Set)
+    // Changes the channel's state once its checks pass; direct calls also need an open session.
+    private static int SetChannel(string Function, int ChannelId, Action<Channel> Set, bool SessionNeeded = false)
     {
-        int Status = CheckChannel(Function, ChannelId, false);
+        int Status = CheckChannel(Function, ChannelId, SessionNeeded);
         if (Status == 0)
         {
             Set(Channels[ChannelId]);
@@ -289,34 +290,24 @@ public static class WGFMU
 
     // ---- Direct calls ----
 
-    private static int DirectCall(string Function, int ChannelId, Action<Channel> Set)
-    {
-        int Status = CheckChannel(Function, ChannelId, true);
-        if (Status == 0)
-        {
-            Set(Channels[ChannelId]);
-        }
-        return Status;
-    }
-
     public static int connect(int channelId)
     {
-        return DirectCall("connect", channelId, Ch => Ch.Connected = true);
+        return SetChannel("connect", channelId, Ch => Ch.Connected = true, true);
     }
 
     public static int disconnect(int channelId)
     {
-        return DirectCall("disconnect", channelId, Ch => Ch.Connected = false);
+        return SetChannel("disconnect", channelId, Ch => Ch.Connected = false, true);
     }
 
     public static int updateChannel(int channelId)
     {
-        return DirectCall("updateChannel", channelId, Ch => { });
+        return SetChannel("updateChannel", channelId, Ch => { }, true);
     }
 
     public static int dcforceVoltage(int channelId, double voltage)
     {
-        return DirectCall("dcforceVoltage", channelId, Ch => Ch.DcVoltage = voltage);
+        return SetChannel("dcforceVoltage", channelId, Ch => Ch.DcVoltage = voltage, true);
     }
 
     private static int SelfCheck(string Function, string Word, ref int result, StringBuilder detail, ref int size)
@@ -568,9 +559,9 @@ public static class WGFMU
         return List;
     }
 
-    private static List<double> MeasureTimes(Channel Ch)
+    private static List<double> MeasureTimes(List<Occurrence> List)
     {
-        return Occurrences(Ch).SelectMany(O => SampleTimes(O.Source, O.Start)).ToList();
+        return List.SelectMany(O => SampleTimes(O.Source, O.Start)).ToList();
     }
 
     public static int getForceValueSize(int channelId, ref double size)
@@ -605,7 +596,7 @@ public static class WGFMU
         {
             return PARAMETER_ERROR;
         }
-        size = MeasureTimes(Channels[channelId]).Count;
+        size = MeasureTimes(Occurrences(Channels[channelId])).Count;
         return 0;
     }
 
@@ -615,7 +606,7 @@ public static class WGFMU
         {
             return PARAMETER_ERROR;
         }
-        CopyOut(MeasureTimes(Channels[channelId]), offset, ref size, time);
+        CopyOut(MeasureTimes(Occurrences(Channels[channelId])), offset, ref size, time);
         return 0;
     }
 
@@ -752,7 +743,7 @@ public static class WGFMU
     }
 
     // Samples taken so far: those whose averaging has ended by the elapsed time.
-    private static int TakenCount(Channel Ch, List<Occurrence> List)
+    private static int TakenCount(List<Occurrence> List)
     {
         if (!Executed)
         {
@@ -781,7 +772,7 @@ public static class WGFMU
             return STATE_ERROR;
         }
         List<Occurrence> List = Occurrences(Channels[channelId]);
-        measuredSize = TakenCount(Channels[channelId], List);
+        measuredSize = TakenCount(List);
         totalSize = List.Sum(O => O.Source.Points);
         return 0;
     }
@@ -808,7 +799,8 @@ public static class WGFMU
             return STATE_ERROR;
         }
         Channel Ch = Channels[channelId];
-        CopyOut(MeasureTimes(Ch).Take(TakenCount(Ch, Occurrences(Ch))).ToList(), offset, ref size, time);
+        List<Occurrence> List = Occurrences(Ch);
+        CopyOut(MeasureTimes(List).Take(TakenCount(List)).ToList(), offset, ref size, time);
         List<double> Times = new List<double>(), Levels = new List<double>();
         Waveform(Ch, Times, Levels);
         for (int i = 0; i < size; i++)
@@ -848,7 +840,7 @@ public static class WGFMU
         index = Id;
         offset = List[Id].Offset;
         size = List[Id].Source.Points;
-        completed = TakenCount(Ch, List) >= offset + size ? EVENT_COMPLETED : EVENT_NOT_COMPLETED;
+        completed = TakenCount(List) >= offset + size ? EVENT_COMPLETED : EVENT_NOT_COMPLETED;
         return 0;
     }
 }

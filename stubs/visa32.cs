@@ -20,7 +20,6 @@ public static class visa32
     private static string Reply = null;
     private static Queue<string> Errors = new Queue<string>();
     private static bool SmuEnabled = false;
-    private static double SmuVoltage = 0;
 
     public static int viOpenDefaultRM(out int sesn)
     {
@@ -116,14 +115,9 @@ public static class visa32
             {
                 Errors.Enqueue("102,\"SMU " + Slot + " is not enabled.\"");
             }
-            else if (Words[0] == "DV")
-            {
-                SmuVoltage = double.Parse(Args[2], System.Globalization.CultureInfo.InvariantCulture);
-            }
-            else
+            else if (Words[0] != "DV")
             {
                 SmuEnabled = Words[0] == "CN";
-                SmuVoltage = 0;
             }
         }
         else

@@ -64,7 +64,7 @@ namespace WGFMU_SAMPLE_Lib
                 FileDir = fi.DirectoryName;
                 FileBase = fi.Name;
                 Extension = fi.Extension.ToString();
-                FileBase = FileBase.Remove(FileBase.IndexOf(Extension));
+                FileBase = FileBase.Remove(FileBase.Length - Extension.Length);
 
                 // **** Assemble measurement informations regarding patterns ****//
                 GetEventsInfo(ref ChList, out PatternNames, out LabelList, out LabelCount, out MeasTime, out Timings, out ChannelCount, out MeasPoint);
@@ -282,11 +282,11 @@ namespace WGFMU_SAMPLE_Lib
                         System.Windows.Forms.Application.DoEvents();
                         for (j = 0; j < ChList.Length; j++)
                         {
-                            if (PatternNames[j].Length > 0)
+                            if (i < EventCount[j])
                             {
                                 BLockRunCount[j] = BlockSize[j][i];
                                 PrePoint = 0;
-                                WGFMU.getMeasureValueSize(ChList[j], ref ResultPoint[j], ref TotalResultCount[j]);
+                                status = WGFMU.getMeasureValueSize(ChList[j], ref ResultPoint[j], ref TotalResultCount[j]);
                                 if (status < 0)
                                 {
                                     throw new WGFMULibException(status, "");
@@ -300,7 +300,11 @@ namespace WGFMU_SAMPLE_Lib
                                 {
                                     for (k = 0; k < ResultCount[j]; k++)
                                     {
-                                        WGFMU.getMeasureValue(ChList[j], BlockStart[j][i] + k + PrePoint, ref PatternTime[j][i][k + PrePoint], ref MeasValue[j][i][k + PrePoint]);
+                                        status = WGFMU.getMeasureValue(ChList[j], BlockStart[j][i] + k + PrePoint, ref PatternTime[j][i][k + PrePoint], ref MeasValue[j][i][k + PrePoint]);
+                                        if (status < 0)
+                                        {
+                                            throw new WGFMULibException(status, "");
+                                        }
                                         PatternTime[j][i][k + PrePoint] = PatternTime[j][i][k + PrePoint]-Hold;
                                     }
 
@@ -348,7 +352,7 @@ namespace WGFMU_SAMPLE_Lib
                         {
                             WGFMUProgress.Close();
 
-                            WGFMU.abort();
+                            status = WGFMU.abort();
 
                             if (status < 0)
                             {
@@ -401,6 +405,7 @@ namespace WGFMU_SAMPLE_Lib
                 }
 
                 ErrMsg.Insert(0, FuncName + ":");
+                WGFMUProgress.Close();
                 this.Close();
                 throw new WGFMULibException(ex.StatusCode, ErrMsg.ToString());
 
@@ -414,7 +419,7 @@ namespace WGFMU_SAMPLE_Lib
                 WGFMUProgress.Close();
                 this.Close();
 
-                ErrMsg.Append(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
 
             }
@@ -464,7 +469,7 @@ namespace WGFMU_SAMPLE_Lib
                 {
                     for (j = 0; j < ch_max; j++)
                     {
-                        if (PatternLabel[i].Length != 0)
+                        if (j < PatternLabel[i].Length)
                         {
                             S = PatternLabel[i][j] + " Value";
                             streamWriter.Write(S);
@@ -484,7 +489,7 @@ namespace WGFMU_SAMPLE_Lib
                 {
                     for (j = 0; j < ch_max; j++)
                     {
-                        if (PatternLabel[i].Length != 0)
+                        if (j < PatternLabel[i].Length)
                         {
                             S = DoubleToTrimedString(MeasuredTime[i][j][0]);
                             streamWriter.Write(S);
@@ -500,10 +505,13 @@ namespace WGFMU_SAMPLE_Lib
                 {
                     for (i = 0; i < ChannelList.Length; i++)
                     {
-                        if (PatternLabel[i].Length != 0)
+                        // The time comes from the first block of the first channel that reaches row k
+                        j = 0;
+                        while (j < PatternLabel[i].Length && k >= MeasuredTime[i][j].Length) j++;
+                        if (j < PatternLabel[i].Length)
                         {
                             // 2015/3/20 Correction to avoid reference to null array (reference time difference only when there is a measurement label )
-                            Time_Diff = MeasuredTime[i][0][k] - (MeasuredTime[i][0][0] - PatternTimes[i][0]);
+                            Time_Diff = MeasuredTime[i][j][k] - (MeasuredTime[i][j][0] - PatternTimes[i][0]);
 
                             S = DoubleToTrimedString(Time_Diff);
                             streamWriter.Write(S);
@@ -516,7 +524,7 @@ namespace WGFMU_SAMPLE_Lib
                     {
                         for (j = 0; j < ch_max; j++)
                         {
-                            if (PatternLabel[i].Length != 0)
+                            if (j < PatternLabel[i].Length)
                             {
 
                                 // ***** 2015/3/20 add Eliminate null data form scan result
@@ -583,9 +591,13 @@ namespace WGFMU_SAMPLE_Lib
 
                 ////Close for abnormal handling
                 this.Close();
-                ErrMsg.Append(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
 
+            }
+            finally
+            {
+                streamWriter.Close();
             }
 
 
@@ -648,7 +660,7 @@ namespace WGFMU_SAMPLE_Lib
                 FileDir = fi.DirectoryName;
                 FileBase = fi.Name;
                 Extension = fi.Extension.ToString();
-                FileBase = FileBase.Remove(FileBase.IndexOf(Extension));
+                FileBase = FileBase.Remove(FileBase.Length - Extension.Length);
 
                 // **** Assemble measurement informations regarding patterns ****//
                 GetEventsInfo(ref ChList, out PatternNames, out LabelList, out LabelCount, out MeasTime, out Timings, out ChannelCount, out MeasPoint);
@@ -887,11 +899,11 @@ namespace WGFMU_SAMPLE_Lib
                         Application.DoEvents();   // from 1.1.10-1
                         for (j = 0; j < ChList.Length; j++)
                         {
-                            if (PatternNames[j].Length > 0)
+                            if (i < EventCount[j])
                             {
                                 BLockRunCount[j] = BlockSize[j][i];
                                 PrePoint = 0;
-                                WGFMU.getMeasureValueSize(ChList[j], ref ResultPoint[j], ref TotalResultCount[j]);
+                                status = WGFMU.getMeasureValueSize(ChList[j], ref ResultPoint[j], ref TotalResultCount[j]);
                                 if (status < 0)
                                 {
                                     throw new WGFMULibException(status, "");
@@ -905,7 +917,11 @@ namespace WGFMU_SAMPLE_Lib
                                 {
                                     for (k = 0; k < ResultCount[j]; k++)
                                     {
-                                        WGFMU.getMeasureValue(ChList[j], BlockStart[j][i] + k + PrePoint, ref PatternTime[j][i][k + PrePoint], ref MeasValue[j][i][k + PrePoint]);
+                                        status = WGFMU.getMeasureValue(ChList[j], BlockStart[j][i] + k + PrePoint, ref PatternTime[j][i][k + PrePoint], ref MeasValue[j][i][k + PrePoint]);
+                                        if (status < 0)
+                                        {
+                                            throw new WGFMULibException(status, "");
+                                        }
                                     }
 
                                     
@@ -959,7 +975,7 @@ namespace WGFMU_SAMPLE_Lib
                         {
                             WGFMUProgress.Close();
 
-                            WGFMU.abort();
+                            status = WGFMU.abort();
 
                             if (status < 0)
                             {
@@ -1012,6 +1028,7 @@ namespace WGFMU_SAMPLE_Lib
                 }
 
                 ErrMsg.Insert(0, FuncName + ":");
+                WGFMUProgress.Close();
                 this.Close();
                 throw new WGFMULibException(ex.StatusCode, ErrMsg.ToString());
 
@@ -1025,7 +1042,7 @@ namespace WGFMU_SAMPLE_Lib
                 WGFMUProgress.Close();
                 this.Close();
 
-                ErrMsg.Append(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
 
             }
@@ -1038,6 +1055,14 @@ namespace WGFMU_SAMPLE_Lib
         {
 
             int status = WGFMU.clear();
+            if (status != 0)
+            {
+                WGFMU.getErrorSize(ref ErrMsgSize);
+                ErrMsg = new StringBuilder(ErrMsgSize + 1);
+                WGFMU.getError(ErrMsg, ref ErrMsgSize);
+                ErrMsg.Insert(0, "Clear:");
+                throw new WGFMULibException(status, ErrMsg.ToString());
+            }
         }
     }
 }

@@ -150,7 +150,7 @@ namespace WGFMU_SAMPLE_Lib
                     if (Progress.AbortStatus == 1)
                     {
                         Progress.Close();
-                        WGFMU.abort();
+                        Status = WGFMU.abort();
                         if (Status < 0)
                         {
                             throw new WGFMULibException(Status, "");
@@ -247,7 +247,7 @@ namespace WGFMU_SAMPLE_Lib
             }
             catch (WGFMULibException err)
             {
-
+                Progress.Close();
                 // An empty message means the error came from the instrument call, so its text is
                 // fetched from the library. The +1 in the buffer size leaves room for the
                 // terminator.
@@ -270,7 +270,8 @@ namespace WGFMU_SAMPLE_Lib
             }
             catch (Exception ee)
             {
-                ErrMsg.Append(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
+                Progress.Close();
+                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -377,7 +378,7 @@ namespace WGFMU_SAMPLE_Lib
             }
             catch (Exception ee)
             {
-                ErrMsg.Append(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
+                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
 
@@ -424,7 +425,7 @@ namespace WGFMU_SAMPLE_Lib
                 {
                     for (j = 0; j < PatternNameMax; j++)
                     {
-                        if (PatternNames[i].Length != 0)
+                        if (j < PatternNames[i].Length)
                         {
                             // The event label is the name followed directly by cycle, loop and
                             // count, with no separator between them.
@@ -446,7 +447,7 @@ namespace WGFMU_SAMPLE_Lib
                     {
                         for (j = 0; j < PatternNameMax; j++)
                         {
-                            if (PatternNames[i].Length != 0)
+                            if (j < PatternNames[i].Length)
                             {
                                 // Events shorter than the current row get empty cells, so later
                                 // columns stay aligned.
@@ -499,8 +500,12 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ee)
             {
                 Close();
-                ErrMsg.Append(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
+                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
+            }
+            finally
+            {
+                sw.Close();
             }
         }
         /// <summary>
@@ -549,7 +554,7 @@ namespace WGFMU_SAMPLE_Lib
                 {
                     for (j = 0; j < PatternNameMax; j++)
                     {
-                        if (PatternNames[i].Length != 0)
+                        if (j < PatternNames[i].Length)
                         {
                             tmp = EventNames[i][j] + ":" + Cycles[i][j].ToString() + ":" + Loops[i][j].ToString() + ":" + Counts[i][j].ToString() + " " + "Value";
                             sw.Write(tmp);
@@ -569,7 +574,7 @@ namespace WGFMU_SAMPLE_Lib
                 {
                     for (j = 0; j < PatternNameMax; j++)
                     {
-                        if (PatternNames[i].Length != 0)
+                        if (j < PatternNames[i].Length)
                         {
                             // Records each event's first time point in the second header row.
                             tmp = DoubleToTrimedString(MeasuredTime[i][j][0]);  // Time[0]を記載しておく
@@ -581,18 +586,18 @@ namespace WGFMU_SAMPLE_Lib
                 sw.WriteLine("");  //改行を入れる　※必要 空行が１つ入るのは仕様
 
                 // One row is written per point index. The row starts with the time taken from the
-                // first channel that has events.
+                // first channel whose times reach that row.
                 for (k = 0; k < MeasuredTimeMax; k++)
                 {
                     for (i = 0; i < ChannelList.Length; i++)
                     {
-                        if (PatternNames[i].Length != 0)
+                        if (k < PatternTimes[i].Length)
                         {
                             tmp = DoubleToTrimedString(PatternTimes[i][k]);
                             sw.Write(tmp);
                             sw.Write(",");
                             // Only one time cell is written per row, so the loop stops at the
-                            // first channel with events.
+                            // first channel that has it.
                             break;
                         }
                     }
@@ -600,7 +605,7 @@ namespace WGFMU_SAMPLE_Lib
                     {
                         for (j = 0; j < PatternNameMax; j++)
                         {
-                            if (PatternNames[i].Length != 0)
+                            if (j < PatternNames[i].Length)
                             {
                                 if (k < MeasuredTime[i][j].Length)
                                 {
@@ -643,8 +648,12 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ee)
             {
                 Close();
-                ErrMsg.Append(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
+                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
+            }
+            finally
+            {
+                sw.Close();
             }
         }
 
@@ -734,7 +743,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ee)
             {
                 Close();
-                ErrMsg.Append(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
+                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
 
             }
@@ -789,7 +798,7 @@ namespace WGFMU_SAMPLE_Lib
                 strFileName = fi.Name;
                 strFileExtension = fi.Extension.ToString();
                 // Strips the extension. For example "run.csv" becomes "run".
-                strFileName = strFileName.Remove(strFileName.IndexOf(strFileExtension));
+                strFileName = strFileName.Remove(strFileName.Length - strFileExtension.Length);
 
 
                 GetEventsInfo(ref ChList, out pattern, out event_name, out cycle, out loop, out pattern_num, out offset, out size);
@@ -862,9 +871,8 @@ namespace WGFMU_SAMPLE_Lib
                 {                    
                     for (i = 0; i < ChList.Length; i++)
                     {
-                        // Channels with no events are skipped, but j can still reach MaxSize for
-                        // them.
-                        if (pattern[i].Length > 0)
+                        // Channels with fewer than j + 1 events are skipped.
+                        if (j < pattern[i].Length)
                         {
                             ValueNumON = 0;
                             // Polls every 100 ms until the event is complete, updating the
@@ -874,12 +882,12 @@ namespace WGFMU_SAMPLE_Lib
                                 if (Progress.AbortStatus == 1)
                                 {
                                     Progress.Close();
-                                    WGFMU.abort();
+                                    Status = WGFMU.abort();
                                     if (Status < 0)
                                     {
                                         throw new WGFMULibException(Status, "");
                                     }
-                                    break;
+                                    return;
                                 }
                                 Status = WGFMU.isMeasureEventCompleted(ChList[i], pattern[i][j], event_name[i][j], cycle[i][j], loop[i][j], pattern_num[i][j], ref ValueNumON, ref DataNumON, ref ValuesRetrieved, ref DataRetrieved);
                                 if (Status < 0)
@@ -934,6 +942,7 @@ namespace WGFMU_SAMPLE_Lib
             }
             catch (WGFMULibException err)
             {
+                Progress.Close();
 
                 if (err.Message == "")
                 {
@@ -954,8 +963,9 @@ namespace WGFMU_SAMPLE_Lib
             }
             catch (Exception ee)
             {
+                Progress.Close();
                 Close();
-                ErrMsg.Append(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
+                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }

@@ -97,9 +97,8 @@ namespace WGFMU_SAMPLE_Lib
 				type = f.Extension.ToString();
 				// Removes the extension so each event file can be named
 				// name_label_accuracy_time_count_channel.ext. Example: "C:\r\out.csv" gives dir
-				// "C:\r", name "out", type ".csv". IndexOf finds the first match, so the cut is
-				// made at the earliest place the extension text appears in the name.
-				name = name.Remove(name.IndexOf(type));
+				// "C:\r", name "out", type ".csv".
+				name = name.Remove(name.Length - type.Length);
 
 				//Acquire Event setting information
 				GetEventsInfo(ref ChList,out PatternName, out EventLabel, out EventTimingAccuracy, out MeasuredTimeS, out NmbrMeasureEvents, out MeasureStartEvent, out MaxCount);
@@ -156,9 +155,9 @@ namespace WGFMU_SAMPLE_Lib
 					Disp[p].dataGridViewResult.Rows[0].HeaderCell.Value="Time (s)";
 					// Reads the sample times of event 0 only; every column shares these row
 					// labels, so the shown times are offsets that hold for the first pattern.
-					MeasureTimeNum = MeasureTimeS[p][0].Length;
-					// Skips the instrument call when event 0 has no samples; MeasureTimeEach then
-					// stays all zero.
+					MeasureTimeNum = (PatternName[p].Length > 0) ? MeasureTimeS[p][0].Length : 0;
+					// Skips the instrument call when there is no event 0; MeasureTimeEach then
+					// stays empty.
 					if(MeasureTimeNum != 0)
 						ret = WGFMU.getPatternMeasureTimes(PatternName[p][0], 0, ref MeasureTimeNum, MeasureTimeEach[p]);
 					for(q=0;q<AcceptOvf[p];q++)
@@ -224,14 +223,14 @@ namespace WGFMU_SAMPLE_Lib
 						//Loop in order to finish aqcuisition within a general running
 						for(p=0;p<ChList.Length;p++){
 							//Get the number of the specified channel's measured data recording
-							if(PatternName[p].Length > 0){
+							if(q < PatternName[p].Length){
 								// The number of samples expected from this channel for event q;
 								// reading stops once this many are in.
 								ValidEventNum[p] = MaxCount[p][q];
 								// Set to zero on every poll, so each poll reads the event again
 								// from its first sample.
 								ValidSampleNum[p]=0;
-								WGFMU.getMeasureValueSize(ChList[p],ref MeasureStartPoint[p],ref MeasureCurrentPoint[p]);
+								ret = WGFMU.getMeasureValueSize(ChList[p],ref MeasureStartPoint[p],ref MeasureCurrentPoint[p]);
 								if(ret < 0)
 									throw new WGFMULibException(ret,"");
 								// The size reported by the instrument counts from the start of the
@@ -254,9 +253,11 @@ namespace WGFMU_SAMPLE_Lib
 										// The index asked of the instrument is absolute (event
 										// start plus offset), while the local array index is
 										// relative to the event.
-										WGFMU.getMeasureValue(ChList[p],MeasureStartEvent[p][q]+r+ValidSampleNum[p],
+										ret = WGFMU.getMeasureValue(ChList[p],MeasureStartEvent[p][q]+r+ValidSampleNum[p],
 											ref MeasureTimeS[p][q][r+ValidSampleNum[p]],
 											ref MeasureValue[p][q][r+ValidSampleNum[p]]);
+										if(ret < 0)
+											throw new WGFMULibException(ret,"");
 									}
 									//Preparing the measured result display window
 									for(r=0;r<DataNum;r++){
@@ -288,7 +289,7 @@ namespace WGFMU_SAMPLE_Lib
 									}
 								}
 							}else{
-								// A channel without events never holds up the completion count.
+								// A channel without event q never holds up the completion count.
 								CompleteFlag[p]=1;
 							}
 						}
@@ -304,7 +305,7 @@ namespace WGFMU_SAMPLE_Lib
 						// ends; the outer loop still goes on to the remaining events.
 						if(Progress.AbortStatus == 1){
 							Progress.Close();
-							WGFMU.abort();
+							ret = WGFMU.abort();
 							if(ret < 0)
 								throw new WGFMULibException(ret,"");
 							break;
@@ -343,6 +344,7 @@ namespace WGFMU_SAMPLE_Lib
 				// Adds this function's name to the front of the message, building a call path as
 				// the error travels up.
 				ErrMsg.Insert(0,FuncName+":");
+				Progress.Close();
 				Close();
 				throw new WGFMULibException(e.StatusCode,ErrMsg.ToString());
 			}
@@ -351,9 +353,7 @@ namespace WGFMU_SAMPLE_Lib
 				//Process possible exception errors other than WGFMULibException exception errors
 				Progress.Close();
 				Close();
-				// Appends to the shared ErrMsg without clearing it, so text from an earlier error
-				// can stay at the front.
-				ErrMsg.Append(FuncName + " : " + e.GetType().FullName.ToString() + " : " +  e.Message);
+				ErrMsg = new StringBuilder(FuncName + " : " + e.GetType().FullName.ToString() + " : " +  e.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
 			}
 			#endregion
@@ -408,7 +408,7 @@ namespace WGFMU_SAMPLE_Lib
 				dir = f.DirectoryName;
 				name = f.Name;
 				type = f.Extension.ToString();
-				name = name.Remove(name.IndexOf(type));
+				name = name.Remove(name.Length - type.Length);
 
 				//Acquire Event setting information
 				GetEventsInfo(ref ChList,out PatternName, out EventLabel, out EventTimingAccuracy, out MeasuredTimeS, out NmbrMeasureEvents, out MeasureStartEvent, out MaxCount);
@@ -515,10 +515,10 @@ namespace WGFMU_SAMPLE_Lib
 						//Loop in order to finish aqcuisition within a general running
 						for(p=0;p<ChList.Length;p++){
 							//Get the number of the specified channel's measured data recording
-							if(PatternName[p].Length > 0){
+							if(q < PatternName[p].Length){
 								ValidEventNum[p] = MaxCount[p][q];
 								ValidSampleNum[p]=0;
-								WGFMU.getMeasureValueSize(ChList[p],ref MeasureStartPoint[p],ref MeasureCurrentPoint[p]);
+								ret = WGFMU.getMeasureValueSize(ChList[p],ref MeasureStartPoint[p],ref MeasureCurrentPoint[p]);
 								if(ret < 0)
 									throw new WGFMULibException(ret,"");
 								// Turns the channel-wide count into a count for event q, clamped
@@ -533,9 +533,11 @@ namespace WGFMU_SAMPLE_Lib
 								if(DataNum > 0){
 									//Retrieve a measured result from the specified channel
 									for(r=0;r<DataNum;r++){
-										WGFMU.getMeasureValue(ChList[p],MeasureStartEvent[p][q]+r+ValidSampleNum[p],
+										ret = WGFMU.getMeasureValue(ChList[p],MeasureStartEvent[p][q]+r+ValidSampleNum[p],
 											ref MeasureTimeS[p][q][r+ValidSampleNum[p]],
 											ref MeasureValue[p][q][r+ValidSampleNum[p]]);
+										if(ret < 0)
+											throw new WGFMULibException(ret,"");
 									}
 									//Preparing the measured result display window
 									for(r=0;r<DataNum;r++){
@@ -578,7 +580,7 @@ namespace WGFMU_SAMPLE_Lib
 						}
 						if(Progress.AbortStatus == 1){
 							Progress.Close();
-							WGFMU.abort();
+							ret = WGFMU.abort();
 							if(ret < 0)
 								throw new WGFMULibException(ret,"");
 							break;
@@ -611,6 +613,7 @@ namespace WGFMU_SAMPLE_Lib
 					ErrMsg.Append(":"+e.Message);
 				}
 				ErrMsg.Insert(0,FuncName+":");
+				Progress.Close();
 				Close();
 				throw new WGFMULibException(e.StatusCode,ErrMsg.ToString());
 			}
@@ -619,7 +622,7 @@ namespace WGFMU_SAMPLE_Lib
 				//Process possible exception errors other than WGFMULibException exception errors
 				Progress.Close();
 				Close();
-				ErrMsg.Append(FuncName + " : " + e.GetType().FullName.ToString() + " : " +  e.Message);
+				ErrMsg = new StringBuilder(FuncName + " : " + e.GetType().FullName.ToString() + " : " +  e.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
 			}
 			#endregion
@@ -657,11 +660,11 @@ namespace WGFMU_SAMPLE_Lib
 				//Start Label write 
 					sw.WriteLine("<Results>");
 				for(ch=0;ch<ChannelList.Length;ch++){
-					// Loops up to the largest pattern count of any channel, so PatternLabel[ch][p]
-					// needs every channel with patterns to have NumPattern of them.
+					// Loops up to the largest pattern count of any channel; a channel writes only
+					// the patterns it has.
 					for(p=0;p<NumPattern;p++){
 						//Label Write (measured time, value)
-						if(PatternLabel[ch].Length != 0)
+						if(p < PatternLabel[ch].Length)
 						{
 							str = PatternLabel[ch][p] + " Time [s]";
 							sw.Write(str);
@@ -678,7 +681,7 @@ namespace WGFMU_SAMPLE_Lib
 					for(ch=0;ch<ChannelList.Length;ch++){
 						for(p=0;p<NumPattern;p++){
 							//The file write (channel, measured time, value)
-							if(PatternLabel[ch].Length != 0)
+							if(p < PatternLabel[ch].Length)
 							{
 								// Patterns with fewer samples are padded with empty cells so that
 								// the columns stay lined up.
@@ -730,8 +733,12 @@ namespace WGFMU_SAMPLE_Lib
 			{
 				//Process possible exception errors other than WGFMULibException exception errors
 				Close();
-				ErrMsg.Append(FuncName + " : " + e.GetType().FullName.ToString() + " : " +  e.Message);
+				ErrMsg = new StringBuilder(FuncName + " : " + e.GetType().FullName.ToString() + " : " +  e.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
+			}
+			finally
+			{
+				sw.Close();
 			}
 			#endregion
 		}

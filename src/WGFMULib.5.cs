@@ -187,7 +187,7 @@ namespace WGFMU_SAMPLE_Lib
                 // session. It is reported with GENERAL_EXCEPTION_ERROR and the exception's type
                 // name.
                 Close();
-                ErrMsg.Append(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }
@@ -264,8 +264,8 @@ namespace WGFMU_SAMPLE_Lib
 
                 // The step is spread over StepNum - 1 intervals so that the last level equals
                 // StopV. Example: StartV = 0, StopV = 1 and StepNum = 5 give an offset of 0.25 and
-                // levels 0, 0.25, 0.5, 0.75, 1.0.
-                StepOffset = (StopV - StartV) / (StepNum - 1);
+                // levels 0, 0.25, 0.5, 0.75, 1.0. A single step stays at StartV.
+                StepOffset = (StepNum > 1) ? (StopV - StartV) / (StepNum - 1) : 0;
                 for (i = 0; i < StepNum; i++)
                 {
                     // The first level equals StartV. Its StepRise vector therefore holds the level
@@ -342,7 +342,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ex)
             {
                 Close();
-                ErrMsg.Append(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }
@@ -484,7 +484,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ex)
             {
                 Close();
-                ErrMsg.Append(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }
@@ -602,8 +602,8 @@ namespace WGFMU_SAMPLE_Lib
                 PostTopTime = FallTime;
                 PostBaseTime = Period - (Delay + Width + FallTime);
                 // As in the staircase, the division is by StepNum - 1, so the first pulse reaches
-                // StartV and the last reaches StopV.
-                StepOffset = (StopV - StartV) / (StepNum - 1);
+                // StartV and the last reaches StopV. A single pulse reaches StartV.
+                StepOffset = (StepNum > 1) ? (StopV - StartV) / (StepNum - 1) : 0;
                 for (i = 0; i < StepNum; i++)
                 {
                     SweepV = StartV + StepOffset * i;
@@ -700,7 +700,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ex)
             {
                 Close();
-                ErrMsg.Append(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }
@@ -826,7 +826,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ex)
             {
                 Close();
-                ErrMsg.Append(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }
@@ -949,7 +949,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ex)
             {
                 Close();
-                ErrMsg.Append(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }
@@ -1036,7 +1036,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ex)
             {
                 Close();
-                ErrMsg.Append(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }
@@ -1095,7 +1095,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ex)
             {
                 Close();
-                ErrMsg.Append(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }

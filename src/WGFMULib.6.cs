@@ -134,9 +134,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				// ErrMsg is appended to rather than replaced here, so any text left from an
-				// earlier error stays in front of this one.
-				ErrMsg.Append(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -199,7 +197,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg.Append(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -249,7 +247,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg.Append(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}		
 		}
@@ -309,7 +307,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg.Append(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -357,7 +355,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg.Append(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -403,7 +401,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg.Append(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -480,7 +478,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg.Append(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -652,7 +650,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg.Append(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -703,7 +701,7 @@ namespace WGFMU_SAMPLE_Lib
 			}
 			catch (System.Exception err) 
 			{
-				ErrMsg.Append(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -768,8 +766,12 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg.Append(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
+			}
+			finally
+			{
+				frmMod.Dispose();
 			}
 		}
 
@@ -1057,7 +1059,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg.Append(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}

@@ -384,9 +384,13 @@ namespace WGFMU_SAMPLE_Lib
                         SetSweepMeasEvent(PatternName1, MeasEventName1, Hold1, StepNum1, MeasDelay1, AveragingTime1, StepDelay1, RawData);
                     }
 
-                    // The Fwd and Rev patterns are joined into PatternName using mode 9000. In
-                    // this method the returned code is stored but not checked.
+                    // The Fwd and Rev patterns are joined into PatternName using mode 9000.
                     ERROR_CODE = WGFMU.createMergedPattern(PatternName, "Fwd" + PatternName, "Rev" + PatternName, 9000);
+
+                    if (ERROR_CODE != 0)
+                    {
+                        throw new WGFMULibException(ERROR_CODE, "");
+                    }
 
 
                 }
@@ -420,11 +424,9 @@ namespace WGFMU_SAMPLE_Lib
             }
             catch (Exception ExceptionFromLibrary)
             {
-                // Close() runs before ErrMsg is touched. ErrMsg is appended to rather than
-                // replaced here, so text left over from an earlier failure may stay in the
-                // message.
+                // Close() runs before ErrMsg is touched.
                 Close();
-                ErrMsg.Append(strFuncName + " : " 
+                ErrMsg = new StringBuilder(strFuncName + " : " 
                                 + ExceptionFromLibrary.GetType().FullName.ToString() + " : " 
                                 + ExceptionFromLibrary.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
@@ -793,9 +795,8 @@ namespace WGFMU_SAMPLE_Lib
                         SetSweepMeasEvent(PatternName1, MeasEventName1, SetupTime1, StepNum1, MeasDelay1, AveragingTime1, StepDelay1, RawData);
                     }
 
-                    // Unlike the other dual sweeps, a non-zero merge result here is raised as a
-                    // driver error. The empty message makes the handler below read the driver's
-                    // text.
+                    // A non-zero merge result is raised as a driver error. The empty message makes
+                    // the handler below read the driver's text.
                     ERROR_CODE = WGFMU.createMergedPattern(PatternName, "Fwd" + PatternName, "Rev" + PatternName, 9000);
 
                     if (ERROR_CODE != 0)
@@ -829,7 +830,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ExceptionFromLibrary)
             {
                 Close();
-                ErrMsg.Append(strFuncName + " : " + ExceptionFromLibrary.GetType().FullName.ToString() + " : " + ExceptionFromLibrary.Message);
+                ErrMsg = new StringBuilder(strFuncName + " : " + ExceptionFromLibrary.GetType().FullName.ToString() + " : " + ExceptionFromLibrary.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
 
@@ -1209,9 +1210,13 @@ namespace WGFMU_SAMPLE_Lib
                         SetSweepMeasEvent(PatternName1, MeasEventName1, SetupTime1, StepNum1, MeasDelay1, AveragingTime1, PulsePeriod - MeasDelay - AveragingTime, RawData);
                     }
 
-                    // This merge call matches the other dual sweeps; its return code is stored but
-                    // not checked.
+                    // This merge call matches the other dual sweeps.
                     ERROR_CODE = WGFMU.createMergedPattern(PatternName, "Fwd" + PatternName, "Rev" + PatternName, 9000);
+
+                    if (ERROR_CODE != 0)
+                    {
+                        throw new WGFMULibException(ERROR_CODE, "");
+                    }
                 }
 
 
@@ -1238,7 +1243,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ExceptionFromLibrary)
             {
                 Close();
-                ErrMsg.Append(strFuncName + " : " + ExceptionFromLibrary.GetType().FullName.ToString() + " : " + ExceptionFromLibrary.Message);
+                ErrMsg = new StringBuilder(strFuncName + " : " + ExceptionFromLibrary.GetType().FullName.ToString() + " : " + ExceptionFromLibrary.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
 
             }
@@ -1596,9 +1601,9 @@ namespace WGFMU_SAMPLE_Lib
                     }
                     else
                     {
-                        // With a negative delay the Rev lead-in is dropped to 0, and the magnitude
-                        // of the delay moves into TerminationDelay1.
-                        Hold1 = 0;
+                        // With a negative delay the Rev keeps its DualSweepDelay lead-in, and the
+                        // magnitude of the delay moves into TerminationDelay1.
+                        Hold1 = DualSweepDelay;
 
                         TerminationDelay1 = TerminationDelay + (-1.0) * OutputSequenceDelay;
 
@@ -1633,9 +1638,13 @@ namespace WGFMU_SAMPLE_Lib
                         SetSweepMeasEvent(PatternName1, MeasEventName1, SetupTime1, StepNum1, MeasDelay1, AveragingTime1, PulsePeriod - MeasDelay - AveragingTime, RawData);
                     }
 
-                    // The Fwd and Rev halves are merged under PatternName using mode 9000; the
-                    // returned code is not checked.
+                    // The Fwd and Rev halves are merged under PatternName using mode 9000.
                     ERROR_CODE = WGFMU.createMergedPattern(PatternName, "Fwd" + PatternName, "Rev" + PatternName, 9000);
+
+                    if (ERROR_CODE != 0)
+                    {
+                        throw new WGFMULibException(ERROR_CODE, "");
+                    }
                 }
 
 
@@ -1662,7 +1671,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ExceptionFromLibrary)
             {
                 Close();
-                ErrMsg.Append(strFuncName + " : " + ExceptionFromLibrary.GetType().FullName.ToString() + " : " + ExceptionFromLibrary.Message);
+                ErrMsg = new StringBuilder(strFuncName + " : " + ExceptionFromLibrary.GetType().FullName.ToString() + " : " + ExceptionFromLibrary.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }

@@ -362,9 +362,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception exception)
             {
                 Close();
-                // This branch appends to the shared ErrMsg instead of creating a new one, so the
-                // text may follow whatever an earlier failure left in it.
-                ErrMsg.Append(strFunctionName + " : " +
+                ErrMsg = new StringBuilder(strFunctionName + " : " +
                 exception.GetType().FullName.ToString() + " : " +
                 exception.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
@@ -794,7 +792,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception exception)
             {
                 Close();
-                ErrMsg.Append(strFunctionName + " : " +
+                ErrMsg = new StringBuilder(strFunctionName + " : " +
                 exception.GetType().FullName.ToString() + " : " +
                 exception.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
@@ -862,7 +860,7 @@ namespace WGFMU_SAMPLE_Lib
             }
             catch (Exception exception)
             {
-                ErrMsg.Append(strFunctionName + " : " +
+                ErrMsg = new StringBuilder(strFunctionName + " : " +
                 exception.GetType().FullName.ToString() + " : " +
                 exception.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
@@ -947,7 +945,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception exception)
             {
                 gpib.Close();
-                ErrMsg.Append(strFunctionName + " : " +
+                ErrMsg = new StringBuilder(strFunctionName + " : " +
                 exception.GetType().FullName.ToString() + " : " +
                 exception.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
@@ -1016,7 +1014,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception exception)
             {
                 gpib.Close();
-                ErrMsg.Append(strFunctionName + " : " +
+                ErrMsg = new StringBuilder(strFunctionName + " : " +
                 exception.GetType().FullName.ToString() + " : " +
                 exception.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
@@ -1112,8 +1110,7 @@ namespace WGFMU_SAMPLE_Lib
         //エラーメッセージ
         private Int32 ErrMsgSize = 0;
         /// <summary>
-        /// ErrMsg is one field shared by all methods. Handlers either replace it or append to it,
-        /// so its contents depend on earlier calls.
+        /// ErrMsg is one field shared by all methods. Each handler builds it anew.
         /// </summary>
         StringBuilder ErrMsg = new StringBuilder();
         private String[] ModuleList = new String[10];

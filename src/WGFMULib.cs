@@ -250,6 +250,7 @@ namespace WGFMU_SAMPLE_Lib
                 {
                     WGFMU.closeSession();
                 }
+                gpib.Close();
 
                 // An empty message means the failure came from a library status code, so the text
                 // is read from the library. The buffer is one larger than the reported size.
@@ -272,9 +273,12 @@ namespace WGFMU_SAMPLE_Lib
             }
             catch (Exception e)
             {
-                // This appends to the existing ErrMsg rather than replacing it, so any earlier
-                // text stays in front.
-                this.ErrMsg.Append(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                if (SessionStatus == 1)
+                {
+                    WGFMU.closeSession();
+                }
+                gpib.Close();
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -344,7 +348,7 @@ namespace WGFMU_SAMPLE_Lib
             }
             catch(Exception e)
             {
-                this.ErrMsg.Append(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -397,7 +401,7 @@ namespace WGFMU_SAMPLE_Lib
             }
             catch(Exception e)
             {
-                this.ErrMsg.Append(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -493,9 +497,9 @@ namespace WGFMU_SAMPLE_Lib
             }
             catch (Exception e)
             {
-                // In this path Close runs before the message is appended.
+                // In this path Close runs before the message is built.
                 Close();
-                this.ErrMsg.Append(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -558,7 +562,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception e)
             {
                 Close();
-                this.ErrMsg.Append(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -598,7 +602,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception e)
             {
                 Close();
-                this.ErrMsg.Append(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -641,7 +645,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception e)
             {
                 Close();
-                this.ErrMsg.Append(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -690,7 +694,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception e)
             {
                 Close();
-                this.ErrMsg.Append(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -705,7 +709,7 @@ int           Size,
             int i;
             string DataStr;
             FileStream fs;
-            StreamWriter sw;
+            StreamWriter sw = null;
             string Caller = "UpdateChannnelResultsFile()";
 
             try
@@ -757,8 +761,15 @@ int           Size,
             catch (Exception e)
             {
                 Close();
-                this.ErrMsg.Append(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
+            }
+            finally
+            {
+                if (sw != null)
+                {
+                    sw.Close();
+                }
             }
         }
 
@@ -852,8 +863,12 @@ int           Size,
             catch (Exception e)
             {
                 Close();
-                this.ErrMsg.Append(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
+            }
+            finally
+            {
+                sw.Close();
             }
         }
 
@@ -897,7 +912,7 @@ int           Size,
             }
             catch (Exception e)
             {
-                this.ErrMsg.Append(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }

@@ -20,9 +20,32 @@ public class RunTests : TestBase
         Lib.AddSequence(101, "P", Repetitions);
     }
 
+    // Channel 101 with pattern "P" (events A and B) as in RampOn101, channel 102 with five
+    // samples of 2 V in pattern "DC" (event M), and channel 201 with no events.
+    private int[] ThreeChannels(double Repetitions)
+    {
+        RampOn101(Repetitions);
+        Lib.SetupChannel(102, 2000, 3000, 4000, 6001, 5001, 1, 0);
+        Lib.ConnectChannesl(102, 1);
+        Dc(102, 2, 1e-3, 1e-4, 5);
+        return new[] { 101, 102, 201 };
+    }
+
     private string[] Read(string Name)
     {
         return File.ReadAllLines(Path.Combine(Dir, Name));
+    }
+
+    // Clicks Abort in the progress window 0.7 s after the retrieval starts.
+    private void ClickAbortSoon()
+    {
+        System.Windows.Forms.Timer Clock = new System.Windows.Forms.Timer { Interval = 700 };
+        Clock.Tick += delegate
+        {
+            Clock.Stop();
+            Window<WGFMU_PROGRESS>(null).Controls.OfType<System.Windows.Forms.Button>().Single().PerformClick();
+        };
+        Clock.Start();
     }
 
     [Fact]
@@ -64,10 +87,7 @@ public class RunTests : TestBase
     [Fact]
     public void ChannelResultsFillGridsChannelFilesAndTheResultsBlock()
     {
-        RampOn101(1);
-        Lib.SetupChannel(102, 2000, 3000, 4000, 6001, 5001, 1, 0);
-        Lib.ConnectChannesl(102, 1);
-        Dc(102, 2, 1e-3, 1e-4, 5);
+        ThreeChannels(1);
         Lib.ExecuteMeasurement();
         int[] Channels = { 101, 102 };
         Lib.RetrieveResultsByChannelRealTime(ref Channels, Path.Combine(Dir, "run.csv"));
@@ -127,6 +147,60 @@ public class RunTests : TestBase
     }
 
     [Fact]
+    public void EventResultsTakeChannelsWithDifferentEventCounts()
+    {
+        int[] Channels = ThreeChannels(1);
+        Lib.ExecuteMeasurement();
+        Lib.RetrieveResultsByEvent(ref Channels, Path.Combine(Dir, "ev.csv"));
+        Assert.Equal(5, Read("ev_M-0_0_0_102.csv").Length);
+        Assert.Equal(new[] { "<Results>", "A000 Time [s],A000 Value,B001 Time [s],B001 Value,M000 Time [s],M000 Value,",
+            "2E-04,2E-01,6E-04,6E-01,0E+00,2E+00,", "3E-04,3E-01,,,1E-04,2E+00,",
+            ",,,,2E-04,2E+00,", ",,,,3E-04,2E+00,", ",,,,4E-04,2E+00,", "</Results>" }, Read("ev.csv"));
+
+        Lib.ExecuteMeasurement();
+        Lib.RetrieveResultsByEventRealTtime(ref Channels, Path.Combine(Dir, "rt.csv"));
+        Assert.Equal(Read("ev.csv"), Read("rt.csv"));
+
+        Lib.ExecuteMeasurement();
+        Lib.NBTIRetrieveResultsByEventRealTtime(ref Channels, Path.Combine(Dir, "nbti.csv"));
+        Assert.Equal(new[] { "<Results>", " ,A:0:0:0 Value,B:0:0:1 Value,M:0:0:0 Value,", "Time (s),2E-04,6E-04,0E+00,",
+            "2E-04,2E-01,6E-01,2E+00,", "3E-04,3E-01,,2E+00,", "2E-04,,,2E+00,", "3E-04,,,2E+00,", "4E-04,,,2E+00,", "</Results>" }, Read("nbti.csv"));
+    }
+
+    [Fact]
+    public void AbortEndsTheRetrievalByEvent()
+    {
+        Online(101);
+        Lib.CreateDcWaveForm("DC", 1, 10);
+        Lib.SetSamplingMeasEvent("DC", "A", 0, 1e-2, 2, 1e-3, 0, 12000);
+        Lib.SetSamplingMeasEvent("DC", "B", 0, 1e-2, 2, 1e-3, 5, 12000);
+        Lib.AddSequence(101, "DC", 1);
+        Lib.ExecuteMeasurement();
+        ClickAbortSoon();
+        Lib.RetrieveResultsByEvent(ref Channel101, Path.Combine(Dir, "ev.csv"));
+
+        Assert.Equal(new[] { "0E+00,1.000000E+000", "1E-02,1.000000E+000" }, Read("ev_A-0_0_0_101.csv"));
+        Assert.False(File.Exists(Path.Combine(Dir, "ev_B-0_0_1_101.csv")));
+    }
+
+    [Fact]
+    public void PatternResultsTakeChannelsWithDifferentBlockCounts()
+    {
+        int[] Channels = ThreeChannels(2);
+        Lib.ExecuteMeasurement();
+        Lib.RetrieveResultsByPatternRealTime(ref Channels, Path.Combine(Dir, "pat.csv"), 0);
+        Assert.Equal(5, Read("pat_DC_0_0_102.csv").Length);
+        Assert.Equal(new[] { "<Results>", "P:0:0 Time [s],P:0:0 Value,P:0:1 Time [s],P:0:1 Value,DC:0:0 Time [s],DC:0:0 Value,",
+            "2E-04,2E-01,1.2E-03,2E-01,0E+00,2E+00,", "3E-04,3E-01,1.3E-03,3E-01,1E-04,2E+00,", "6E-04,6E-01,1.6E-03,6E-01,2E-04,2E+00,",
+            ",,,,3E-04,2E+00,", ",,,,4E-04,2E+00,", "</Results>" }, Read("pat.csv"));
+
+        Lib.ExecuteMeasurement();
+        Lib.NBTIRetrieveResultsByPatternRealTime(ref Channels, Path.Combine(Dir, "nbti.csv"), 0);
+        Assert.Equal(new[] { "<Results>", " ,P:0:0 Value,P:0:1 Value,DC:0:0 Value,", "Time (s),2E-04,1.2E-03,0E+00,",
+            "2E-04,2E-01,2E-01,2E+00,", "3E-04,3E-01,3E-01,2E+00,", "6E-04,6E-01,6E-01,2E+00,", "3E-04,,,2E+00,", "4E-04,,,2E+00,", "</Results>" }, Read("nbti.csv"));
+    }
+
+    [Fact]
     public void PatternResultsGiveAFilePerPatternBlock()
     {
         RampOn101(2);
@@ -152,13 +226,7 @@ public class RunTests : TestBase
         Online(101);
         Dc(101, 1, 10, 1e-2, 1000);
         Lib.ExecuteMeasurement();
-        System.Windows.Forms.Timer Clock = new System.Windows.Forms.Timer { Interval = 700 };
-        Clock.Tick += delegate
-        {
-            Clock.Stop();
-            Window<WGFMU_PROGRESS>(null).Controls.OfType<System.Windows.Forms.Button>().Single().PerformClick();
-        };
-        Clock.Start();
+        ClickAbortSoon();
         Lib.RetrieveResultsByChannelRealTime(ref Channel101, Path.Combine(Dir, "run.csv"));
 
         int Taken = Read("run_Channel101.csv").Length;

@@ -359,7 +359,7 @@ namespace WGFMU_SAMPLE_Lib
                                 throw new WGFMULibException(status, "");
                             }
 
-                            break;
+                            return;
                         }
                     }
 
@@ -982,7 +982,7 @@ namespace WGFMU_SAMPLE_Lib
                                 throw new WGFMULibException(status, "");
                             }
 
-                            break;
+                            return;
                         }
                     }
 

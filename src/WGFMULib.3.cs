@@ -301,14 +301,14 @@ namespace WGFMU_SAMPLE_Lib
 						if(CompleteCount == ChList.Length){
 							loop_end=true;
 						}
-						// On abort, the instrument is stopped and only this event's inner loop
-						// ends; the outer loop still goes on to the remaining events.
+						// On abort, the instrument is stopped and the retrieval ends; the files of
+						// the samples read so far stay.
 						if(Progress.AbortStatus == 1){
 							Progress.Close();
 							ret = WGFMU.abort();
 							if(ret < 0)
 								throw new WGFMULibException(ret,"");
-							break;
+							return;
 						}
 					}
 					//Initialize a measured result flag of the measurement item
@@ -318,8 +318,7 @@ namespace WGFMU_SAMPLE_Lib
 					}
 					loop_end = false;
 				}
-				// The summary file is written only after every event loop has ended, aborted ones
-				// included.
+				// The summary file is written only after every event loop has ended.
 				Progress.Close();
 				//Save result
 				NBTISavetResultsToFileByEvent(FileName,ref ChList, ref MeasureTimeEach, ref PatternName, ref EventLabel, ref EventTimingAccuracy, ref MeasuredTimeS, ref NmbrMeasureEvents, ref MaxCount, ref MeasureTimeS, ref MeasureValue);
@@ -583,7 +582,7 @@ namespace WGFMU_SAMPLE_Lib
 							ret = WGFMU.abort();
 							if(ret < 0)
 								throw new WGFMULibException(ret,"");
-							break;
+							return;
 						}
 					}
 					//Initialize a measured result flag of the measurement item

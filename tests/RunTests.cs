@@ -168,7 +168,7 @@ public class RunTests : TestBase
     }
 
     [Fact]
-    public void AbortEndsTheRetrievalByEvent()
+    public void AbortEndsTheRetrievalsByEventAndByPattern()
     {
         Online(101);
         Lib.CreateDcWaveForm("DC", 1, 10);
@@ -181,6 +181,19 @@ public class RunTests : TestBase
 
         Assert.Equal(new[] { "0E+00,1.000000E+000", "1E-02,1.000000E+000" }, Read("ev_A-0_0_0_101.csv"));
         Assert.False(File.Exists(Path.Combine(Dir, "ev_B-0_0_1_101.csv")));
+
+        // The live retrievals by event and by pattern end there too, with no combined file of
+        // samples never taken.
+        Lib.ExecuteMeasurement();
+        ClickAbortSoon();
+        Lib.RetrieveResultsByEventRealTtime(ref Channel101, Path.Combine(Dir, "rt.csv"));
+        Assert.Equal(2, Read("rt_A_0_0_0_101.csv").Length);
+        Assert.False(File.Exists(Path.Combine(Dir, "rt.csv")));
+        Lib.ExecuteMeasurement();
+        ClickAbortSoon();
+        Lib.RetrieveResultsByPatternRealTime(ref Channel101, Path.Combine(Dir, "pat.csv"), 0);
+        Assert.Equal(2, Read("pat_DC_0_0_101.csv").Length);
+        Assert.False(File.Exists(Path.Combine(Dir, "pat.csv")));
     }
 
     [Fact]

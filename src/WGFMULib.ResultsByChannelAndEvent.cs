@@ -389,7 +389,7 @@ namespace WGFMU_SAMPLE_Lib
         /// Appends one results block to FileName. It writes a header row with a Time/Value column
         /// pair per event, then one row per point index, up to the largest event size.
         /// </summary>
-        private void SavetResultsToFileByEvent(string FileName, ref int[] ChannelList, ref string[][] PatternNames, ref string[][] EventNames, ref int[][] Cycles, ref double[][] Loops, ref int[][] Counts, ref int[][] Sizes, ref double[][][] MeasuredTime, ref double[][][] MeasuredValue)
+        private void SaveResultsToFileByEvent(string FileName, ref int[] ChannelList, ref string[][] PatternNames, ref string[][] EventNames, ref int[][] Cycles, ref double[][] Loops, ref int[][] Counts, ref int[][] Sizes, ref double[][][] MeasuredTime, ref double[][][] MeasuredValue)
         {
             // Opened in Append mode, so repeated calls add further blocks after earlier content.
             FileStream fs = new FileStream(FileName, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
@@ -513,7 +513,7 @@ namespace WGFMU_SAMPLE_Lib
         /// PatternTimes, the first header row has one Value column per event, and a second header
         /// row gives each event's first time.
         /// </summary>
-        private void NBTISavetResultsToFileByEvent(string FileName, ref int[] ChannelList, ref double[][] PatternTimes, ref string[][] PatternNames, ref string[][] EventNames, ref int[][] Cycles, ref double[][] Loops, ref int[][] Counts, ref int[][] Sizes, ref double[][][] MeasuredTime, ref double[][][] MeasuredValue)
+        private void NBTISaveResultsToFileByEvent(string FileName, ref int[] ChannelList, ref double[][] PatternTimes, ref string[][] PatternNames, ref string[][] EventNames, ref int[][] Cycles, ref double[][] Loops, ref int[][] Counts, ref int[][] Sizes, ref double[][][] MeasuredTime, ref double[][][] MeasuredValue)
         {
             FileStream fs = new FileStream(FileName, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
             StreamWriter sw = new StreamWriter(fs);
@@ -938,7 +938,7 @@ namespace WGFMU_SAMPLE_Lib
                 Progress.Close();
 
                 // The combined file is written only after every event has been read.
-                SavetResultsToFileByEvent(FileName, ref ChList, ref pattern, ref event_name, ref cycle, ref loop, ref pattern_num, ref size, ref time, ref value);
+                SaveResultsToFileByEvent(FileName, ref ChList, ref pattern, ref event_name, ref cycle, ref loop, ref pattern_num, ref size, ref time, ref value);
             }
             catch (WGFMULibException err)
             {

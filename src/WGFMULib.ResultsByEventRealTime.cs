@@ -321,7 +321,7 @@ namespace WGFMU_SAMPLE_Lib
 				// The summary file is written only after every event loop has ended.
 				Progress.Close();
 				//Save result
-				NBTISavetResultsToFileByEvent(FileName,ref ChList, ref MeasureTimeEach, ref PatternName, ref EventLabel, ref EventTimingAccuracy, ref MeasuredTimeS, ref NmbrMeasureEvents, ref MaxCount, ref MeasureTimeS, ref MeasureValue);
+				NBTISaveResultsToFileByEvent(FileName,ref ChList, ref MeasureTimeEach, ref PatternName, ref EventLabel, ref EventTimingAccuracy, ref MeasuredTimeS, ref NmbrMeasureEvents, ref MaxCount, ref MeasureTimeS, ref MeasureValue);
 			}
 
 			#region exception
@@ -596,7 +596,7 @@ namespace WGFMU_SAMPLE_Lib
 
 				Progress.Close();
 				//Save result
-				SavetResultsToFileByEvent(FileName,ref ChList, ref PatternName, ref EventLabel, ref EventTimingAccuracy, ref MeasuredTimeS, ref NmbrMeasureEvents, ref MaxCount, ref MeasureTimeS, ref MeasureValue);
+				SaveResultsToFileByEvent(FileName,ref ChList, ref PatternName, ref EventLabel, ref EventTimingAccuracy, ref MeasuredTimeS, ref NmbrMeasureEvents, ref MaxCount, ref MeasureTimeS, ref MeasureValue);
 			}
 
 			#region exception
@@ -628,7 +628,7 @@ namespace WGFMU_SAMPLE_Lib
 		}//End of RetrieveResultsByEventRealTtime Function
 
 		// Save result (for each pattern)
-		private void SavetResultsToFileByPattern(string FileName, ref int[] ChannelList, ref string[][] PatternLabel, ref double[][][] MeasuredTime, ref double[][][] MeasuredValue)
+		private void SaveResultsToFileByPattern(string FileName, ref int[] ChannelList, ref string[][] PatternLabel, ref double[][][] MeasuredTime, ref double[][][] MeasuredValue)
 		{
 			//Result file open
 			System.IO.FileStream f = new System.IO.FileStream(FileName,

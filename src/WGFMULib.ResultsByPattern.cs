@@ -380,7 +380,7 @@ namespace WGFMU_SAMPLE_Lib
 
 
 
-                SavetResultsToFileByPattern(FileName, ref ChList, ref BlockLabels, ref PatternTime, ref MeasValue);
+                SaveResultsToFileByPattern(FileName, ref ChList, ref BlockLabels, ref PatternTime, ref MeasValue);
 
 
                 // **** Catch  instance of WGFMULibException and  Exception  when error opccurs in this function ******//
@@ -427,7 +427,7 @@ namespace WGFMU_SAMPLE_Lib
 
         }
 
-        private void NBTISavetResultsToFileByPattern(string FileName, ref int[] ChannelList, ref double[][] PatternTimes, ref string[][] PatternLabel, ref double[][][] MeasuredTime, ref double[][][] MeasuredValue)
+        private void NBTISaveResultsToFileByPattern(string FileName, ref int[] ChannelList, ref double[][] PatternTimes, ref string[][] PatternLabel, ref double[][][] MeasuredTime, ref double[][][] MeasuredValue)
         {
             System.IO.FileStream fileStream = new System.IO.FileStream(FileName, System.IO.FileMode.Append, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
 
@@ -1003,7 +1003,7 @@ namespace WGFMU_SAMPLE_Lib
 
 
 
-                NBTISavetResultsToFileByPattern(FileName, ref ChList, ref fData, ref BlockLabels, ref PatternTime, ref MeasValue);
+                NBTISaveResultsToFileByPattern(FileName, ref ChList, ref fData, ref BlockLabels, ref PatternTime, ref MeasValue);
 
 
                 // **** Catch  instance of WGFMULibException and  Exception  when error opccurs in this function ******//

@@ -774,7 +774,7 @@ namespace WGFMU_SAMPLE_Lib
             string[][] event_name;
             int[][] cycle;
             double[][] loop;
-            int[][] pattern_num;
+            int[][] count;
             int[][] size, offset;
 
             string[][] EventsResultsFileName = new string[ChList.Length][];
@@ -801,7 +801,7 @@ namespace WGFMU_SAMPLE_Lib
                 strFileName = strFileName.Remove(strFileName.Length - strFileExtension.Length);
 
 
-                GetEventsInfo(ref ChList, out pattern, out event_name, out cycle, out loop, out pattern_num, out offset, out size);
+                GetEventsInfo(ref ChList, out pattern, out event_name, out cycle, out loop, out count, out offset, out size);
                 for (i = 0; i < ChList.Length; i++)
                 {
                     DATA[i] = new DATAVIEW();
@@ -834,13 +834,13 @@ namespace WGFMU_SAMPLE_Lib
 
                     for (j = 0; j < pattern[i].Length; j++)
                     {
-                        s = "-" + cycle[i][j].ToString() + "_" + loop[i][j] + "_" + pattern_num[i][j];
+                        s = "-" + cycle[i][j].ToString() + "_" + loop[i][j] + "_" + count[i][j];
                         // For example, event "EV" with cycle 2, loop 1.5, count 3 on channel 101
                         // gives "dir\run_EV-2_1.5_3_101.csv".
                         EventsResultsFileName[i][j] = strDirectoryName + @"\" + strFileName + "_" + event_name[i][j].Trim() + s + "_" + ChList[i].ToString() + strFileExtension;
                         DATA[i].dataGridViewResult.Columns[j * 2].SortMode = DataGridViewColumnSortMode.NotSortable;
                         DATA[i].dataGridViewResult.Columns[j * 2 + 1].SortMode = DataGridViewColumnSortMode.NotSortable;
-                        s = ":" + cycle[i][j].ToString() + ":" + loop[i][j].ToString() + ":" + pattern_num[i][j].ToString();
+                        s = ":" + cycle[i][j].ToString() + ":" + loop[i][j].ToString() + ":" + count[i][j].ToString();
                         DATA[i].dataGridViewResult.Columns[j * 2].HeaderText = event_name[i][j].Trim() + s.ToString() + " Time(s)";
                         DATA[i].dataGridViewResult.Columns[j * 2 + 1].HeaderText = event_name[i][j].Trim() + s.ToString() + " Value";
                     }
@@ -889,7 +889,7 @@ namespace WGFMU_SAMPLE_Lib
                                     }
                                     return;
                                 }
-                                Status = WGFMU.isMeasureEventCompleted(ChList[i], pattern[i][j], event_name[i][j], cycle[i][j], loop[i][j], pattern_num[i][j], ref ValueNumON, ref DataNumON, ref ValuesRetrieved, ref DataRetrieved);
+                                Status = WGFMU.isMeasureEventCompleted(ChList[i], pattern[i][j], event_name[i][j], cycle[i][j], loop[i][j], count[i][j], ref ValueNumON, ref DataNumON, ref ValuesRetrieved, ref DataRetrieved);
                                 if (Status < 0)
                                 {
                                     throw new WGFMULibException(Status, "");
@@ -938,7 +938,7 @@ namespace WGFMU_SAMPLE_Lib
                 Progress.Close();
 
                 // The combined file is written only after every event has been read.
-                SaveResultsToFileByEvent(FileName, ref ChList, ref pattern, ref event_name, ref cycle, ref loop, ref pattern_num, ref size, ref time, ref value);
+                SaveResultsToFileByEvent(FileName, ref ChList, ref pattern, ref event_name, ref cycle, ref loop, ref count, ref size, ref time, ref value);
             }
             catch (WGFMULibException err)
             {

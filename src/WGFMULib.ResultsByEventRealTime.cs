@@ -62,10 +62,10 @@ namespace WGFMU_SAMPLE_Lib
 			int[]	AcceptOvf = new int [ChList.Length];
 			int[]	EventNum = new int [ChList.Length];
 			string[][]	PatternName, EventLabel;
-			int[][]	EventTimingAccuracy, MaxCount;
-			double[][]	MeasuredTimeS;
-			int[][]	NmbrMeasureEvents;
-			int[][]	MeasureStartEvent;
+			int[][]	Cycles, Sizes;
+			double[][]	Loops;
+			int[][]	Counts;
+			int[][]	Offsets;
 			string[][]	ResultsFilename = new string [ChList.Length][];
 			double[][][]	MeasureValue = new double [ChList.Length][][];
 			double[][][]	MeasureTimeS = new double [ChList.Length][][];
@@ -101,7 +101,7 @@ namespace WGFMU_SAMPLE_Lib
 				name = name.Remove(name.Length - type.Length);
 
 				//Acquire Event setting information
-				GetEventsInfo(ref ChList,out PatternName, out EventLabel, out EventTimingAccuracy, out MeasuredTimeS, out NmbrMeasureEvents, out MeasureStartEvent, out MaxCount);
+				GetEventsInfo(ref ChList,out PatternName, out EventLabel, out Cycles, out Loops, out Counts, out Offsets, out Sizes);
 		
 				//Generate an instance of the result display window
 				//Calculate a value
@@ -120,15 +120,15 @@ namespace WGFMU_SAMPLE_Lib
 						if(MaxEventNum < PatternName[p].Length)
 							MaxEventNum = PatternName[p].Length;
 						//Get the max value of the number of valid data
-						if(AcceptOvf[p] < MaxCount[p][q])
-							AcceptOvf[p] = MaxCount[p][q];
+						if(AcceptOvf[p] < Sizes[p][q])
+							AcceptOvf[p] = Sizes[p][q];
 						//Allocate the measurement time memory
-						MeasureValue[p][q] = new double[MaxCount[p][q]];
-						MeasureTimeS[p][q] = new double[MaxCount[p][q]];
+						MeasureValue[p][q] = new double[Sizes[p][q]];
+						MeasureTimeS[p][q] = new double[Sizes[p][q]];
 					}
 
 					// MeasureTimeEach holds the sample times of the channel's first pattern and is
-					// sized to the largest MaxCount of the channel, so every grid row below can
+					// sized to the largest event size of the channel, so every grid row below can
 					// take a time label.
 					MeasureTimeEach[p] = new double[AcceptOvf[p]];
 					EventNum[p] = PatternName[p].Length;
@@ -144,11 +144,11 @@ namespace WGFMU_SAMPLE_Lib
 						// Sorting stays off so row order always matches sample order and row 0
 						// stays the start-time row.
 						Disp[p].dataGridViewResult.Columns[q].SortMode = DataGridViewColumnSortMode.NotSortable;
-						experi = "_"+EventTimingAccuracy[p][q]+"_"+MeasuredTimeS[p][q]+"_"+NmbrMeasureEvents[p][q];	
+						experi = "_"+Cycles[p][q]+"_"+Loops[p][q]+"_"+Counts[p][q];	
 						ResultsFilename[p][q] = 
 							dir + "\\" +
 							name + "_" + EventLabel[p][q].Trim() + experi + "_" + ChList[p] + type;
-						experi = ":"+EventTimingAccuracy[p][q]+":"+MeasuredTimeS[p][q]+":"+NmbrMeasureEvents[p][q];
+						experi = ":"+Cycles[p][q]+":"+Loops[p][q]+":"+Counts[p][q];
 						Disp[p].dataGridViewResult.Columns[q].HeaderText = EventLabel[p][q].Trim()+experi.ToString()+" Value";
 					}
 					//Preparing the timing display area by events title
@@ -226,7 +226,7 @@ namespace WGFMU_SAMPLE_Lib
 							if(q < PatternName[p].Length){
 								// The number of samples expected from this channel for event q;
 								// reading stops once this many are in.
-								ValidEventNum[p] = MaxCount[p][q];
+								ValidEventNum[p] = Sizes[p][q];
 								// Set to zero on every poll, so each poll reads the event again
 								// from its first sample.
 								ValidSampleNum[p]=0;
@@ -236,8 +236,8 @@ namespace WGFMU_SAMPLE_Lib
 								// The size reported by the instrument counts from the start of the
 								// whole channel; subtracting the event's first index gives the
 								// count that belongs to event q. Example: 130 stored, event starts
-								// at 100, MaxCount 50, gives 30 samples to read now.
-								MeasureStartPoint[p] -= MeasureStartEvent[p][q];
+								// at 100, size 50, gives 30 samples to read now.
+								MeasureStartPoint[p] -= Offsets[p][q];
 								// Clamped to 0..ValidEventNum so that data of earlier events gives
 								// no negative count and data of later events is not read into this
 								// event's arrays.
@@ -253,7 +253,7 @@ namespace WGFMU_SAMPLE_Lib
 										// The index asked of the instrument is absolute (event
 										// start plus offset), while the local array index is
 										// relative to the event.
-										ret = WGFMU.getMeasureValue(ChList[p],MeasureStartEvent[p][q]+r+ValidSampleNum[p],
+										ret = WGFMU.getMeasureValue(ChList[p],Offsets[p][q]+r+ValidSampleNum[p],
 											ref MeasureTimeS[p][q][r+ValidSampleNum[p]],
 											ref MeasureValue[p][q][r+ValidSampleNum[p]]);
 										if(ret < 0)
@@ -321,7 +321,7 @@ namespace WGFMU_SAMPLE_Lib
 				// The summary file is written only after every event loop has ended.
 				Progress.Close();
 				//Save result
-				NBTISaveResultsToFileByEvent(FileName,ref ChList, ref MeasureTimeEach, ref PatternName, ref EventLabel, ref EventTimingAccuracy, ref MeasuredTimeS, ref NmbrMeasureEvents, ref MaxCount, ref MeasureTimeS, ref MeasureValue);
+				NBTISaveResultsToFileByEvent(FileName,ref ChList, ref MeasureTimeEach, ref PatternName, ref EventLabel, ref Cycles, ref Loops, ref Counts, ref Sizes, ref MeasureTimeS, ref MeasureValue);
 			}
 
 			#region exception
@@ -376,10 +376,10 @@ namespace WGFMU_SAMPLE_Lib
 			int[]	AcceptOvf = new int [ChList.Length];
 			int[]	EventNum = new int [ChList.Length];
 			string[][]	PatternName, EventLabel;
-			int[][]	EventTimingAccuracy, MaxCount;
-			double[][]	MeasuredTimeS;
-			int[][]	NmbrMeasureEvents;
-			int[][]	MeasureStartEvent;
+			int[][]	Cycles, Sizes;
+			double[][]	Loops;
+			int[][]	Counts;
+			int[][]	Offsets;
 			string[][]	ResultsFilename = new string [ChList.Length][];
 			double[][][]	MeasureValue = new double [ChList.Length][][];
 			double[][][]	MeasureTimeS = new double [ChList.Length][][];
@@ -410,7 +410,7 @@ namespace WGFMU_SAMPLE_Lib
 				name = name.Remove(name.Length - type.Length);
 
 				//Acquire Event setting information
-				GetEventsInfo(ref ChList,out PatternName, out EventLabel, out EventTimingAccuracy, out MeasuredTimeS, out NmbrMeasureEvents, out MeasureStartEvent, out MaxCount);
+				GetEventsInfo(ref ChList,out PatternName, out EventLabel, out Cycles, out Loops, out Counts, out Offsets, out Sizes);
 		
 				//Generate an instance of the result display window
 				//Calculate a value
@@ -427,11 +427,11 @@ namespace WGFMU_SAMPLE_Lib
 						if(MaxEventNum < PatternName[p].Length)
 							MaxEventNum = PatternName[p].Length;
 						//Get the max value of the number of valid data
-						if(AcceptOvf[p] < MaxCount[p][q])
-							AcceptOvf[p] = MaxCount[p][q];
+						if(AcceptOvf[p] < Sizes[p][q])
+							AcceptOvf[p] = Sizes[p][q];
 						//Allocate the measurement time memory
-						MeasureValue[p][q] = new double[MaxCount[p][q]];
-						MeasureTimeS[p][q] = new double[MaxCount[p][q]];
+						MeasureValue[p][q] = new double[Sizes[p][q]];
+						MeasureTimeS[p][q] = new double[Sizes[p][q]];
 					}
 					// Two columns per event: column 2q for time and 2q+1 for value.
 					EventNum[p] = PatternName[p].Length*2;
@@ -444,11 +444,11 @@ namespace WGFMU_SAMPLE_Lib
 					//Set the number of the measurement conditions at the measurement window column title and the save file name
 					for(q=0;q<PatternName[p].Length;q++)
 					{
-						experi = "_"+EventTimingAccuracy[p][q]+"_"+MeasuredTimeS[p][q]+"_"+NmbrMeasureEvents[p][q];	
+						experi = "_"+Cycles[p][q]+"_"+Loops[p][q]+"_"+Counts[p][q];	
 						ResultsFilename[p][q] = 
 							dir + "\\" +
 							name + "_" + EventLabel[p][q].Trim() + experi + "_" + ChList[p] + type;
-						experi = ":"+EventTimingAccuracy[p][q]+":"+MeasuredTimeS[p][q]+":"+NmbrMeasureEvents[p][q];
+						experi = ":"+Cycles[p][q]+":"+Loops[p][q]+":"+Counts[p][q];
 						Disp[p].dataGridViewResult.Columns[q*2].HeaderText = EventLabel[p][q].Trim()+experi+" Time(s)";
 						Disp[p].dataGridViewResult.Columns[q*2+1].HeaderText = EventLabel[p][q].Trim()+experi.ToString()+" Value";
 					}
@@ -515,14 +515,14 @@ namespace WGFMU_SAMPLE_Lib
 						for(p=0;p<ChList.Length;p++){
 							//Get the number of the specified channel's measured data recording
 							if(q < PatternName[p].Length){
-								ValidEventNum[p] = MaxCount[p][q];
+								ValidEventNum[p] = Sizes[p][q];
 								ValidSampleNum[p]=0;
 								ret = WGFMU.getMeasureValueSize(ChList[p],ref MeasureStartPoint[p],ref MeasureCurrentPoint[p]);
 								if(ret < 0)
 									throw new WGFMULibException(ret,"");
 								// Turns the channel-wide count into a count for event q, clamped
-								// to 0..MaxCount just below.
-								MeasureStartPoint[p] -= MeasureStartEvent[p][q];
+								// to 0..the event size just below.
+								MeasureStartPoint[p] -= Offsets[p][q];
 								if(MeasureStartPoint[p] < 0)
 									MeasureStartPoint[p] = 0;
 								if(MeasureStartPoint[p] > ValidEventNum[p] )
@@ -532,7 +532,7 @@ namespace WGFMU_SAMPLE_Lib
 								if(DataNum > 0){
 									//Retrieve a measured result from the specified channel
 									for(r=0;r<DataNum;r++){
-										ret = WGFMU.getMeasureValue(ChList[p],MeasureStartEvent[p][q]+r+ValidSampleNum[p],
+										ret = WGFMU.getMeasureValue(ChList[p],Offsets[p][q]+r+ValidSampleNum[p],
 											ref MeasureTimeS[p][q][r+ValidSampleNum[p]],
 											ref MeasureValue[p][q][r+ValidSampleNum[p]]);
 										if(ret < 0)
@@ -596,7 +596,7 @@ namespace WGFMU_SAMPLE_Lib
 
 				Progress.Close();
 				//Save result
-				SaveResultsToFileByEvent(FileName,ref ChList, ref PatternName, ref EventLabel, ref EventTimingAccuracy, ref MeasuredTimeS, ref NmbrMeasureEvents, ref MaxCount, ref MeasureTimeS, ref MeasureValue);
+				SaveResultsToFileByEvent(FileName,ref ChList, ref PatternName, ref EventLabel, ref Cycles, ref Loops, ref Counts, ref Sizes, ref MeasureTimeS, ref MeasureValue);
 			}
 
 			#region exception

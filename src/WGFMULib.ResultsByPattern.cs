@@ -32,10 +32,10 @@ namespace WGFMU_SAMPLE_Lib
             int[] EventCount = new int[ChList.Length];
             int[] EventCountTmp = new int[ChList.Length];
 
-            string[][] PatternNames,LabelList;
-            int[][] Timings,LabelCount,ChannelCount;
-            double[][] MeasTime;
-            int[][] MeasPoint;
+            string[][] PatternNames,EventNames;
+            int[][] Counts,Cycles,Offsets;
+            double[][] Loops;
+            int[][] Sizes;
             string[][] PatternLabels = new string[ChList.Length][];
             double[][][] MeasValue = new double[ChList.Length][][];
             double[][][] PatternTime = new double[ChList.Length][][];
@@ -67,7 +67,7 @@ namespace WGFMU_SAMPLE_Lib
                 FileBase = FileBase.Remove(FileBase.Length - Extension.Length);
 
                 // **** Assemble measurement informations regarding patterns ****//
-                GetEventsInfo(ref ChList, out PatternNames, out LabelList, out LabelCount, out MeasTime, out Timings, out ChannelCount, out MeasPoint);
+                GetEventsInfo(ref ChList, out PatternNames, out EventNames, out Cycles, out Loops, out Counts, out Offsets, out Sizes);
 
                
                 
@@ -81,7 +81,7 @@ namespace WGFMU_SAMPLE_Lib
                     {
                         if (j == 0) EventCount[i] = 1;
 
-                        if (PatternNames[i][EventFrom] != PatternNames[i][j] || LabelCount[i][EventFrom] != LabelCount[i][j] || MeasTime[i][EventFrom] != MeasTime[i][j])
+                        if (PatternNames[i][EventFrom] != PatternNames[i][j] || Cycles[i][EventFrom] != Cycles[i][j] || Loops[i][EventFrom] != Loops[i][j])
                         {
                             EventCount[i] = EventCount[i] + 1;
                             EventFrom = j;
@@ -108,13 +108,13 @@ namespace WGFMU_SAMPLE_Lib
                     Counter = 0;
                     for (j = 0; j < PatternNames[i].Length; j++)
                     {
-                        if (PatternNames[i][EventFrom] == PatternNames[i][j] && LabelCount[i][EventFrom] == LabelCount[i][j] && MeasTime[i][EventFrom] == MeasTime[i][j])
+                        if (PatternNames[i][EventFrom] == PatternNames[i][j] && Cycles[i][EventFrom] == Cycles[i][j] && Loops[i][EventFrom] == Loops[i][j])
                         {
                             LabelBlockCount[i][EventFromN] = LabelBlockCount[i][EventFromN] + 1;
                             if (Counter == 0)
                             {
-                                BlockLabels[i][EventFromN] = PatternNames[i][EventFrom] + ":" + LabelCount[i][EventFrom]+ ":" + MeasTime[i][EventFrom];
-                                BlockLabels2[i][EventFromN] = PatternNames[i][EventFrom] + "_" + LabelCount[i][EventFrom] + "_" + MeasTime[i][EventFrom];
+                                BlockLabels[i][EventFromN] = PatternNames[i][EventFrom] + ":" + Cycles[i][EventFrom]+ ":" + Loops[i][EventFrom];
+                                BlockLabels2[i][EventFromN] = PatternNames[i][EventFrom] + "_" + Cycles[i][EventFrom] + "_" + Loops[i][EventFrom];
                             }
                             Counter++;
                         }
@@ -137,7 +137,7 @@ namespace WGFMU_SAMPLE_Lib
                         BlockSize[i][j] = 0;
                         for (k = 0; k < LabelBlockCount[i][j]; k++)
                         {
-                            BlockSize[i][j] = BlockSize[i][j] + MeasPoint[i][l];
+                            BlockSize[i][j] = BlockSize[i][j] + Sizes[i][l];
                             l++;
                         }
                     }
@@ -624,10 +624,10 @@ namespace WGFMU_SAMPLE_Lib
             int[] EventCount = new int[ChList.Length];
             int[] EventCountTmp = new int[ChList.Length];
 
-            string[][] PatternNames, LabelList;
-            int[][] Timings, LabelCount, ChannelCount;
-            double[][] MeasTime;
-            int[][] MeasPoint;
+            string[][] PatternNames, EventNames;
+            int[][] Counts, Cycles, Offsets;
+            double[][] Loops;
+            int[][] Sizes;
             string[][] PatternLabels = new string[ChList.Length][];
             double[][][] MeasValue = new double[ChList.Length][][];
             double[][][] PatternTime = new double[ChList.Length][][];
@@ -663,7 +663,7 @@ namespace WGFMU_SAMPLE_Lib
                 FileBase = FileBase.Remove(FileBase.Length - Extension.Length);
 
                 // **** Assemble measurement informations regarding patterns ****//
-                GetEventsInfo(ref ChList, out PatternNames, out LabelList, out LabelCount, out MeasTime, out Timings, out ChannelCount, out MeasPoint);
+                GetEventsInfo(ref ChList, out PatternNames, out EventNames, out Cycles, out Loops, out Counts, out Offsets, out Sizes);
 
                 // **** Make label block ****//
                 for (i = 0; i < ChList.Length; i++)
@@ -674,7 +674,7 @@ namespace WGFMU_SAMPLE_Lib
                     {
                         if (j == 0) EventCount[i] = 1;
 
-                        if (PatternNames[i][EventFrom] != PatternNames[i][j] || LabelCount[i][EventFrom] != LabelCount[i][j] || MeasTime[i][EventFrom] != MeasTime[i][j])
+                        if (PatternNames[i][EventFrom] != PatternNames[i][j] || Cycles[i][EventFrom] != Cycles[i][j] || Loops[i][EventFrom] != Loops[i][j])
                         {
                             EventCount[i] = EventCount[i] + 1;
                             EventFrom = j;
@@ -701,13 +701,13 @@ namespace WGFMU_SAMPLE_Lib
                     Counter = 0;
                     for (j = 0; j < PatternNames[i].Length; j++)
                     {
-                        if (PatternNames[i][EventFrom] == PatternNames[i][j] && LabelCount[i][EventFrom] == LabelCount[i][j] && MeasTime[i][EventFrom] == MeasTime[i][j])
+                        if (PatternNames[i][EventFrom] == PatternNames[i][j] && Cycles[i][EventFrom] == Cycles[i][j] && Loops[i][EventFrom] == Loops[i][j])
                         {
                             LabelBlockCount[i][EventFromN] = LabelBlockCount[i][EventFromN] + 1;
                             if (Counter == 0)
                             {
-                                BlockLabels[i][EventFromN] = PatternNames[i][EventFrom] + ":" + LabelCount[i][EventFrom] + ":" + MeasTime[i][EventFrom];
-                                BlockLabels2[i][EventFromN] = PatternNames[i][EventFrom] + "_" + LabelCount[i][EventFrom] + "_" + MeasTime[i][EventFrom];
+                                BlockLabels[i][EventFromN] = PatternNames[i][EventFrom] + ":" + Cycles[i][EventFrom] + ":" + Loops[i][EventFrom];
+                                BlockLabels2[i][EventFromN] = PatternNames[i][EventFrom] + "_" + Cycles[i][EventFrom] + "_" + Loops[i][EventFrom];
                             }
                             Counter++;
                         }
@@ -733,7 +733,7 @@ namespace WGFMU_SAMPLE_Lib
                         }
                         for (k = 0; k < LabelBlockCount[i][j]; k++)
                         {
-                            BlockSize[i][j] = BlockSize[i][j] + MeasPoint[i][l];
+                            BlockSize[i][j] = BlockSize[i][j] + Sizes[i][l];
                             l++;
                         }
                     }

@@ -265,7 +265,7 @@ namespace WGFMU_SAMPLE_Lib
 			int Status = 0;
 			string StrFunctionName = "GetPatternDuration";
 			int Size = 0;
-			double[] ForceTime,StrForceValue;
+			double[] ForceTime,ForceValue;
 			
 			try
 			{
@@ -277,8 +277,8 @@ namespace WGFMU_SAMPLE_Lib
 					throw new WGFMULibException(Status,"");
 				}
 				ForceTime = new double[Size];
-				StrForceValue = new double[Size];
-				Status = WGFMU.getPatternForceValues(PatternName,0,ref Size,ForceTime,StrForceValue);
+				ForceValue = new double[Size];
+				Status = WGFMU.getPatternForceValues(PatternName,0,ref Size,ForceTime,ForceValue);
 				if(Status != 0) 
 				{
 					throw new  WGFMULibException(Status,"");
@@ -498,11 +498,11 @@ namespace WGFMU_SAMPLE_Lib
 		{
 			int MaxSize = 0,Pos=0;
 			int i,j,k,l,n;
-			string TmperString = "";
+			string LineText = "";
 			// The writer is opened before the try block, so a bad path throws without the function
 			// name being added. The writer is not closed on the error paths.
 			StreamWriter sw = new StreamWriter(FileName);
-			double[][] StrMeasValue = new double[MeasTime.Length][];
+			double[][] ValueAtMeas = new double[MeasTime.Length][];
 			string StrFunctionName = "ExportPatternData()";
 
 			try
@@ -520,10 +520,10 @@ namespace WGFMU_SAMPLE_Lib
 					{
 						n = 0;
 					}
-					StrMeasValue[i] = new double[n];
+					ValueAtMeas[i] = new double[n];
 				}
 
-				//create StrMeasValue data
+				//create ValueAtMeas data
 				for(l = 0; l < ChannelList.Length; l++)
 				{
 					Pos = 0;
@@ -541,13 +541,13 @@ namespace WGFMU_SAMPLE_Lib
 								// never matched, because k stops at Length-2.
 								if(MeasTime[l][i] == ForceTime[l][k])
 								{
-									StrMeasValue[l][i] = ForceValue[l][k];
+									ValueAtMeas[l][i] = ForceValue[l][k];
 								}
 								else if(MeasTime[l][i] > ForceTime[l][k] && MeasTime[l][i] < ForceTime[l][k+1])
 								{
 									// This is linear interpolation between force points k and k+1.
 									// For example, 0 V at 0 s to 1 V at 10 µs gives 0.3 V at 3 µs.
-									StrMeasValue[l][i] = ForceValue[l][k] + 
+									ValueAtMeas[l][i] = ForceValue[l][k] + 
 										(ForceValue[l][k+1]-ForceValue[l][k]) / (ForceTime[l][k+1]-ForceTime[l][k]) * (MeasTime[l][i]-ForceTime[l][k]);
 								}
 								else
@@ -587,19 +587,19 @@ namespace WGFMU_SAMPLE_Lib
 				}
 
 				//set column title
-				TmperString="";
+				LineText="";
 				for (i = 0; i < ChannelList.Length; i++)
 				{
 					// Each channel takes four columns: force time, force value, measure time, and
 					// the interpolated value at that measure time.
-					TmperString = TmperString + ChannelList[i] + " Force Time (s)," + ChannelList[i] + " Force Value,"+ ChannelList[i] + " Measure Time (s)," + ChannelList[i] + " Value at Measre,";
+					LineText = LineText + ChannelList[i] + " Force Time (s)," + ChannelList[i] + " Force Value,"+ ChannelList[i] + " Measure Time (s)," + ChannelList[i] + " Value at Measre,";
 				}
-				sw.WriteLine(TmperString);
+				sw.WriteLine(LineText);
 
 				//export pattern data
 				for (k = 0;k < MaxSize; k++)
 				{
-					TmperString="" ;
+					LineText="" ;
 					for (i = 0; i < ChannelList.Length; i++)
 					{
 						// Channels whose MeasTime entry is null write no cells at all, which would
@@ -610,23 +610,23 @@ namespace WGFMU_SAMPLE_Lib
 							// has run out, so every row keeps four cells per channel.
 							if(k < ForceTime[i].Length  && k < MeasTime[i].Length)
 							{
-								TmperString = TmperString + DoubleToTrimedString(ForceTime[i][k]) +"," + ForceValue[i][k].ToString("E") + "," + DoubleToTrimedString(MeasTime[i][k]) + "," + StrMeasValue[i][k].ToString("E") + ",";
+								LineText = LineText + DoubleToTrimedString(ForceTime[i][k]) +"," + ForceValue[i][k].ToString("E") + "," + DoubleToTrimedString(MeasTime[i][k]) + "," + ValueAtMeas[i][k].ToString("E") + ",";
 							}
 							else if(k < ForceTime[i].Length && k >= MeasTime[i].Length)
 							{
-								TmperString = TmperString + DoubleToTrimedString(ForceTime[i][k]) +"," + ForceValue[i][k].ToString("E") + ",,,";
+								LineText = LineText + DoubleToTrimedString(ForceTime[i][k]) +"," + ForceValue[i][k].ToString("E") + ",,,";
 							}
 							else if(k >= ForceTime[i].Length && k < MeasTime[i].Length)
 							{
-								TmperString = TmperString + ",," + DoubleToTrimedString(MeasTime[i][k]) + "," + StrMeasValue[i][k].ToString("E") + ",";
+								LineText = LineText + ",," + DoubleToTrimedString(MeasTime[i][k]) + "," + ValueAtMeas[i][k].ToString("E") + ",";
 							}
 							else
 							{
-								TmperString = TmperString + ",,,,";
+								LineText = LineText + ",,,,";
 							}
 						}
 					}
-					sw.WriteLine(TmperString);
+					sw.WriteLine(LineText);
 				}
 				sw.Close();
 			}

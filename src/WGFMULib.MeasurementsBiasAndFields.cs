@@ -510,9 +510,8 @@ namespace WGFMU_SAMPLE_Lib
             Int32 pSamplingMode;
             Double pMeasInterval;
             Int32 pMeasPoint;
-            // This value is passed as the last argument of every SetSamplingMeasEvent call in this
-            // method; it lands in the slot that CreateSamplingMeasurement uses for RawData.
-            Int32 nCount = 12000;
+            // The RawData argument of every SetSamplingMeasEvent call in this method.
+            Int32 RawData = 12000;
 
             try
             {
@@ -557,7 +556,7 @@ namespace WGFMU_SAMPLE_Lib
                         pSamplingMode = 0;
                         pMeasInterval = AveragingTime;
                         pMeasPoint = 1;
-                        SetSamplingMeasEvent(wStep0, wStepEvent0, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, nCount);
+                        SetSamplingMeasEvent(wStep0, wStepEvent0, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, RawData);
                     }
 
                     //Pattern1
@@ -587,7 +586,7 @@ namespace WGFMU_SAMPLE_Lib
                         pSamplingMode = 0;
                         pMeasInterval = AveragingTime;
                         pMeasPoint = 1;
-                        SetSamplingMeasEvent(wStep1, wStepEvent1, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, nCount);
+                        SetSamplingMeasEvent(wStep1, wStepEvent1, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, RawData);
                     }
 
                     //Pattern2
@@ -625,7 +624,7 @@ namespace WGFMU_SAMPLE_Lib
                         pSamplingMode = 0;
                         pMeasInterval = AveragingTime;
                         pMeasPoint = 1;
-                        SetSamplingMeasEvent(wStep2, wStepEvent2, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, nCount);
+                        SetSamplingMeasEvent(wStep2, wStepEvent2, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, RawData);
                     }
 
 
@@ -685,7 +684,7 @@ namespace WGFMU_SAMPLE_Lib
                         pSamplingMode = 0;
                         pMeasInterval = AveragingTime;
                         pMeasPoint = 1;
-                        SetSamplingMeasEvent(wStep0, wStepEvent0, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, nCount);
+                        SetSamplingMeasEvent(wStep0, wStepEvent0, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, RawData);
                     }
 
                     //Pattern1
@@ -714,7 +713,7 @@ namespace WGFMU_SAMPLE_Lib
                         pSamplingMode = 0;
                         pMeasInterval = AveragingTime;
                         pMeasPoint = 1;
-                        SetSamplingMeasEvent(wStep1, wStepEvent1, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, nCount);
+                        SetSamplingMeasEvent(wStep1, wStepEvent1, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, RawData);
                     }
 
                     //Pattern2
@@ -750,7 +749,7 @@ namespace WGFMU_SAMPLE_Lib
                         pSamplingMode = 0;
                         pMeasInterval = AveragingTime;
                         pMeasPoint = 1;
-                        SetSamplingMeasEvent(wStep2, wStepEvent2, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, nCount);
+                        SetSamplingMeasEvent(wStep2, wStepEvent2, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, RawData);
                     }
 
                     // The intermediate name here is "Step0+Step1", while the SourceType 0 branch
@@ -1087,7 +1086,7 @@ namespace WGFMU_SAMPLE_Lib
         //Length of the pattern and event name buffers handed to getMeasureEvents
         private const Int32 PATTERN_NAME_MAX = 256;
         //Status that getStatus reports once the sequence has completed
-        private const Int32 MEAS_ITERATION_NUM_MAX = 10000;
+        private const Int32 WGFMU_STATUS_COMPLETED = 10000;
 
         //性能記録用
         private System.Diagnostics.Stopwatch ExecTimer = new System.Diagnostics.Stopwatch();

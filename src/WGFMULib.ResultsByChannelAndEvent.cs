@@ -30,15 +30,15 @@ namespace WGFMU_SAMPLE_Lib
 
             int[] Status_Flag = new int[ChannelList.Length];
 
-            int[] RetriveNuminternal = new int[ChannelList.Length];
+            int[] FirstNewIndex = new int[ChannelList.Length];
             int[] RetriveNum = new int[ChannelList.Length];
             int[] PreDataNum = new int[ChannelList.Length];
             string[] FilenameCh = new string[ChannelList.Length];
             int[] DataNum = new int[ChannelList.Length];
 
-            int DataNumRetrieved, RetriveNumInternal;
+            int MeasurementStatus, TotalDataNum;
             double ElapsedTime, ExpectedExcecutionTime;
-            int checkCount, checkNum;
+            int checkCount, PollInterval;
             string strDirectoryName, strFileName;
             string[] s;
             DATAVIEW[] DataView = new DATAVIEW[ChannelList.Length];
@@ -57,7 +57,7 @@ namespace WGFMU_SAMPLE_Lib
                 Status_Flag[i] = 0;
                 ValueIndex[i] = 0;
                 RetriveNum[i] = 0;
-                RetriveNuminternal[i] = 0;
+                FirstNewIndex[i] = 0;
                 PreDataNum[i] = 0;
                 FilenameCh[i] = strDirectoryName + @"\" + s[0] + "_Channel" + ChannelList[i].ToString() + ".csv";
                 DataNum[i] = 0;
@@ -66,7 +66,7 @@ namespace WGFMU_SAMPLE_Lib
             // checkCount is 1 only once every channel has reported that all its data was read.
             checkCount = 0;                //カウンター
             // This is the poll interval in milliseconds passed to Thread.Sleep.
-            checkNum = 500;                 //カウンター最大値。この値の分でウェイト
+            PollInterval = 500;                 //カウンター最大値。この値の分でウェイト
            
 
 
@@ -117,10 +117,10 @@ namespace WGFMU_SAMPLE_Lib
                 Application.DoEvents();
 
                 checkCount = 0;
-                DataNumRetrieved = 0;
+                MeasurementStatus = 0;
                 ElapsedTime = 0; ExpectedExcecutionTime = 0;
 
-                Status = WGFMU.getStatus(ref DataNumRetrieved, ref ElapsedTime, ref ExpectedExcecutionTime);
+                Status = WGFMU.getStatus(ref MeasurementStatus, ref ElapsedTime, ref ExpectedExcecutionTime);
                 if (Status < 0)
                 {
                     throw new WGFMULibException(Status, "");
@@ -129,13 +129,13 @@ namespace WGFMU_SAMPLE_Lib
                 Progress.ExpectedExcecutionTime = ExpectedExcecutionTime;
 
                 Progress.Show();
-                RetriveNumInternal = 0;
-                // Polling ends only when all channels are flagged complete and the retrieved count
-                // equals MEAS_ITERATION_NUM_MAX, or when the user aborts.
-                while (checkCount != 1 || DataNumRetrieved != MEAS_ITERATION_NUM_MAX)
+                TotalDataNum = 0;
+                // Polling ends only when all channels are flagged complete and the run status
+                // equals WGFMU_STATUS_COMPLETED, or when the user aborts.
+                while (checkCount != 1 || MeasurementStatus != WGFMU_STATUS_COMPLETED)
                 {
-                    Thread.Sleep(checkNum);
-                    Status = WGFMU.getStatus(ref DataNumRetrieved, ref ElapsedTime, ref ExpectedExcecutionTime);
+                    Thread.Sleep(PollInterval);
+                    Status = WGFMU.getStatus(ref MeasurementStatus, ref ElapsedTime, ref ExpectedExcecutionTime);
                     
                     if (Status < 0)
                     {
@@ -162,7 +162,7 @@ namespace WGFMU_SAMPLE_Lib
                     checkCount = 0;
                     for (i = 0; i < ChannelList.Length; i++)
                     {
-                        Status = WGFMU.getMeasureValueSize(ChannelList[i], ref DataNum[i], ref RetriveNumInternal);
+                        Status = WGFMU.getMeasureValueSize(ChannelList[i], ref DataNum[i], ref TotalDataNum);
 
                         if (Status < 0)
                         {
@@ -170,7 +170,7 @@ namespace WGFMU_SAMPLE_Lib
                         }
                         // A channel that reports zero from getMeasureValueSize is treated as
                         // finished.
-                        if (RetriveNumInternal == 0)
+                        if (TotalDataNum == 0)
                         {
                             Status_Flag[i] = 1;
                         }
@@ -178,7 +178,7 @@ namespace WGFMU_SAMPLE_Lib
                         {
                             // New points are read only when the instrument count has moved past
                             // what was already taken for this channel.
-                            if (RetriveNum[i] < RetriveNumInternal)
+                            if (RetriveNum[i] < TotalDataNum)
                             {
 
                                 // This is the number of points that arrived since the last pass.
@@ -187,7 +187,7 @@ namespace WGFMU_SAMPLE_Lib
                                 PreDataNum[i] = DataNum[i] - RetriveNum[i];
 
                                 //対象データとValueIndex                                                
-                                RetriveNuminternal[i] = ValueIndex[i];
+                                FirstNewIndex[i] = ValueIndex[i];
 
                                 for (j = 0; j < PreDataNum[i]; j++)
                                 {
@@ -203,18 +203,18 @@ namespace WGFMU_SAMPLE_Lib
 
                                 // When everything the instrument reported has been read, the
                                 // channel is flagged complete.
-                                if (RetriveNum[i] == RetriveNumInternal)
+                                if (RetriveNum[i] == TotalDataNum)
                                 {
                                     Status_Flag[i] = 1;
                                 }
-                                UpdateChannelResultsFile(FilenameCh[i], RetriveNuminternal[i], PreDataNum[i], ref Time[i], ref Value[i]);
+                                UpdateChannelResultsFile(FilenameCh[i], FirstNewIndex[i], PreDataNum[i], ref Time[i], ref Value[i]);
                                 
                                 if (MaxSize <= 20000)
                                 {
-                                    AddDataToDatagridView(DataView[i], 0, RetriveNuminternal[i], PreDataNum[i], ref Time[i], ref Value[i]);
+                                    AddDataToDatagridView(DataView[i], 0, FirstNewIndex[i], PreDataNum[i], ref Time[i], ref Value[i]);
                                 }
                             }
-                            Status = WGFMU.getStatus(ref DataNumRetrieved, ref ElapsedTime, ref ExpectedExcecutionTime);
+                            Status = WGFMU.getStatus(ref MeasurementStatus, ref ElapsedTime, ref ExpectedExcecutionTime);
                             if (Status < 0)
                             {
                                 throw new WGFMULibException(Status, "");
@@ -292,7 +292,7 @@ namespace WGFMU_SAMPLE_Lib
             int[] ValueIndex = new int[ChannelList.Length];
             int[] ValueStatus = new int[ChannelList.Length];
             int[] Status_Flag = new int[ChannelList.Length];
-            int[] RetriveNuminternal = new int[ChannelList.Length];
+            int[] FirstNewIndex = new int[ChannelList.Length];
             int[] DataNum = new int[ChannelList.Length];
             string[] FilenameCh = new string[ChannelList.Length];
             int[] RetriveNum = new int[ChannelList.Length];
@@ -308,7 +308,7 @@ namespace WGFMU_SAMPLE_Lib
                 Status_Flag[i] = 0;
                 RetriveNum[i] = 0;
 
-                RetriveNuminternal[i] = 0;                //内部カウンタのチャンネルごとの保持
+                FirstNewIndex[i] = 0;                //内部カウンタのチャンネルごとの保持
                 RetriveNum[i] = 0;
             }
 
@@ -784,7 +784,7 @@ namespace WGFMU_SAMPLE_Lib
             System.IO.FileInfo fi;
 
 
-            int DataNumRetrieved = 0, DataNumON = 0, ValueNumON = 0, ValuesRetrieved = 0, DataRetrieved = 0;
+            int MeasurementStatus = 0, EventIndex = 0, EventStatus = 0, EventOffset = 0, EventSize = 0;
             double ElapsedTime = 0.0, ExpectedExcecutionTime = 0.0;
 
             int s2;
@@ -852,10 +852,10 @@ namespace WGFMU_SAMPLE_Lib
                     DATA[i].Show();
                 }
 
-                DataNumRetrieved = 0;
+                MeasurementStatus = 0;
                 ElapsedTime = 0; ExpectedExcecutionTime = 0;
 
-                Status = WGFMU.getStatus(ref DataNumRetrieved, ref ElapsedTime, ref ExpectedExcecutionTime);
+                Status = WGFMU.getStatus(ref MeasurementStatus, ref ElapsedTime, ref ExpectedExcecutionTime);
                 if (Status < 0)
                 {
                     throw new WGFMULibException(Status, "");
@@ -874,10 +874,10 @@ namespace WGFMU_SAMPLE_Lib
                         // Channels with fewer than j + 1 events are skipped.
                         if (j < pattern[i].Length)
                         {
-                            ValueNumON = 0;
+                            EventStatus = 0;
                             // Polls every 100 ms until the event is complete, updating the
                             // progress window and UI meanwhile.
-                            while (ValueNumON != WGFMU_MEASURE_EVENT_COMPLETED)
+                            while (EventStatus != WGFMU_MEASURE_EVENT_COMPLETED)
                             {
                                 if (Progress.AbortStatus == 1)
                                 {
@@ -889,13 +889,13 @@ namespace WGFMU_SAMPLE_Lib
                                     }
                                     return;
                                 }
-                                Status = WGFMU.isMeasureEventCompleted(ChList[i], pattern[i][j], event_name[i][j], cycle[i][j], loop[i][j], count[i][j], ref ValueNumON, ref DataNumON, ref ValuesRetrieved, ref DataRetrieved);
+                                Status = WGFMU.isMeasureEventCompleted(ChList[i], pattern[i][j], event_name[i][j], cycle[i][j], loop[i][j], count[i][j], ref EventStatus, ref EventIndex, ref EventOffset, ref EventSize);
                                 if (Status < 0)
                                 {
                                     throw new WGFMULibException(Status, "");
                                 }
                                 System.Threading.Thread.Sleep(100);
-                                Status = WGFMU.getStatus(ref DataNumRetrieved, ref ElapsedTime, ref ExpectedExcecutionTime);
+                                Status = WGFMU.getStatus(ref MeasurementStatus, ref ElapsedTime, ref ExpectedExcecutionTime);
                                 if (Status < 0)
                                 {
                                     throw new WGFMULibException(Status, "");

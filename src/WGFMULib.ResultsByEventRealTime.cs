@@ -54,12 +54,12 @@ namespace WGFMU_SAMPLE_Lib
 	
 			bool loop_end;				//Flag to finish acquisition loop
 			int p,q,r;					//Variable of the loop
-			string experi;
+			string Suffix;
 			string dir,name,type;
 			int MeasureTimeNum = 0;
 			
 			int MaxEventNum = 0;
-			int[]	AcceptOvf = new int [ChList.Length];
+			int[]	MaxSizeCh = new int [ChList.Length];
 			int[]	EventNum = new int [ChList.Length];
 			string[][]	PatternName, EventLabel;
 			int[][]	Cycles, Sizes;
@@ -81,9 +81,9 @@ namespace WGFMU_SAMPLE_Lib
 			int CompleteCount;
 			int[]	CompleteFlag	=new int[ChList.Length];
 			int[]	ReadPointerSample =new int[ChList.Length];
-			int[]	MeasureStartPoint;
-			int[]	MeasureCurrentPoint;
-			int[]	ValidEventNum;
+			int[]	MeasuredSize;
+			int[]	TotalSize;
+			int[]	EventSize;
 			int[]	ValidSampleNum;
 	
 			int     DataNum;
@@ -120,8 +120,8 @@ namespace WGFMU_SAMPLE_Lib
 						if(MaxEventNum < PatternName[p].Length)
 							MaxEventNum = PatternName[p].Length;
 						//Get the max value of the number of valid data
-						if(AcceptOvf[p] < Sizes[p][q])
-							AcceptOvf[p] = Sizes[p][q];
+						if(MaxSizeCh[p] < Sizes[p][q])
+							MaxSizeCh[p] = Sizes[p][q];
 						//Allocate the measurement time memory
 						MeasureValue[p][q] = new double[Sizes[p][q]];
 						MeasureTimeS[p][q] = new double[Sizes[p][q]];
@@ -130,12 +130,12 @@ namespace WGFMU_SAMPLE_Lib
 					// MeasureTimeEach holds the sample times of the channel's first pattern and is
 					// sized to the largest event size of the channel, so every grid row below can
 					// take a time label.
-					MeasureTimeEach[p] = new double[AcceptOvf[p]];
+					MeasureTimeEach[p] = new double[MaxSizeCh[p]];
 					EventNum[p] = PatternName[p].Length;
 					Disp[p].dataGridViewResult.ColumnCount = EventNum[p];
 					// One row more than the largest sample count, because row 0 holds each event's
 					// start time and samples begin at row 1.
-					Disp[p].dataGridViewResult.RowCount = AcceptOvf[p] + 1;
+					Disp[p].dataGridViewResult.RowCount = MaxSizeCh[p] + 1;
 					//Set display window title
 					Disp[p].Text="Channel "+ChList[p];
 					//Set the number of the measurement conditions at the measurement window column title and the save file name
@@ -144,12 +144,12 @@ namespace WGFMU_SAMPLE_Lib
 						// Sorting stays off so row order always matches sample order and row 0
 						// stays the start-time row.
 						Disp[p].dataGridViewResult.Columns[q].SortMode = DataGridViewColumnSortMode.NotSortable;
-						experi = "_"+Cycles[p][q]+"_"+Loops[p][q]+"_"+Counts[p][q];	
+						Suffix = "_"+Cycles[p][q]+"_"+Loops[p][q]+"_"+Counts[p][q];	
 						ResultsFilename[p][q] = 
 							dir + "\\" +
-							name + "_" + EventLabel[p][q].Trim() + experi + "_" + ChList[p] + type;
-						experi = ":"+Cycles[p][q]+":"+Loops[p][q]+":"+Counts[p][q];
-						Disp[p].dataGridViewResult.Columns[q].HeaderText = EventLabel[p][q].Trim()+experi.ToString()+" Value";
+							name + "_" + EventLabel[p][q].Trim() + Suffix + "_" + ChList[p] + type;
+						Suffix = ":"+Cycles[p][q]+":"+Loops[p][q]+":"+Counts[p][q];
+						Disp[p].dataGridViewResult.Columns[q].HeaderText = EventLabel[p][q].Trim()+Suffix.ToString()+" Value";
 					}
 					//Preparing the timing display area by events title
 					Disp[p].dataGridViewResult.Rows[0].HeaderCell.Value="Time (s)";
@@ -160,7 +160,7 @@ namespace WGFMU_SAMPLE_Lib
 					// stays empty.
 					if(MeasureTimeNum != 0)
 						ret = WGFMU.getPatternMeasureTimes(PatternName[p][0], 0, ref MeasureTimeNum, MeasureTimeEach[p]);
-					for(q=0;q<AcceptOvf[p];q++)
+					for(q=0;q<MaxSizeCh[p];q++)
 					{
 						// Row q+1 is labelled with the q-th sample time of the first pattern, so
 						// labels run one row below their index.
@@ -183,10 +183,10 @@ namespace WGFMU_SAMPLE_Lib
 				#endregion 
 				#region // Aquisition data acquisition setting parameters 
 				loop_end = false;
-				ValidEventNum = new int[ChList.Length];
+				EventSize = new int[ChList.Length];
 				ValidSampleNum = new int[ChList.Length];
-				MeasureStartPoint = new int[ChList.Length];
-				MeasureCurrentPoint = new int[ChList.Length];
+				MeasuredSize = new int[ChList.Length];
+				TotalSize = new int[ChList.Length];
 				DataNum = 0;
 				//Loop until complete to acquire
 				ret = WGFMU.getStatus(ref ExecuteStatus, ref ExecutionElapsedTime, ref ExpectedExecTime);
@@ -226,26 +226,26 @@ namespace WGFMU_SAMPLE_Lib
 							if(q < PatternName[p].Length){
 								// The number of samples expected from this channel for event q;
 								// reading stops once this many are in.
-								ValidEventNum[p] = Sizes[p][q];
+								EventSize[p] = Sizes[p][q];
 								// Set to zero on every poll, so each poll reads the event again
 								// from its first sample.
 								ValidSampleNum[p]=0;
-								ret = WGFMU.getMeasureValueSize(ChList[p],ref MeasureStartPoint[p],ref MeasureCurrentPoint[p]);
+								ret = WGFMU.getMeasureValueSize(ChList[p],ref MeasuredSize[p],ref TotalSize[p]);
 								if(ret < 0)
 									throw new WGFMULibException(ret,"");
 								// The size reported by the instrument counts from the start of the
 								// whole channel; subtracting the event's first index gives the
 								// count that belongs to event q. Example: 130 stored, event starts
 								// at 100, size 50, gives 30 samples to read now.
-								MeasureStartPoint[p] -= Offsets[p][q];
-								// Clamped to 0..ValidEventNum so that data of earlier events gives
+								MeasuredSize[p] -= Offsets[p][q];
+								// Clamped to 0..EventSize so that data of earlier events gives
 								// no negative count and data of later events is not read into this
 								// event's arrays.
-								if(MeasureStartPoint[p] < 0)
-									MeasureStartPoint[p] = 0;
-								if(MeasureStartPoint[p] > ValidEventNum[p] )
-									MeasureStartPoint[p] = ValidEventNum[p] ;
-								DataNum=MeasureStartPoint[p]-ValidSampleNum[p];
+								if(MeasuredSize[p] < 0)
+									MeasuredSize[p] = 0;
+								if(MeasuredSize[p] > EventSize[p] )
+									MeasuredSize[p] = EventSize[p] ;
+								DataNum=MeasuredSize[p]-ValidSampleNum[p];
 								//Saving data process (if there is data)
 								if(DataNum > 0){
 									//Retrieve a measured result from the specified channel
@@ -270,9 +270,9 @@ namespace WGFMU_SAMPLE_Lib
 									//Write a file
 									UpdateChannelResultsFile(ResultsFilename[p][q],ValidSampleNum[p], DataNum, ref MeasureTimeS[p][q], ref MeasureValue[p][q]);
 									//Update the number of the measurement event and the measurement point
-									ValidSampleNum[p] = MeasureStartPoint[p];
+									ValidSampleNum[p] = MeasuredSize[p];
 									DataNum = 0;
-									if(ValidSampleNum[p] == ValidEventNum[p])
+									if(ValidSampleNum[p] == EventSize[p])
 									{
 										CompleteFlag[p]=1;
 									}else
@@ -369,11 +369,11 @@ namespace WGFMU_SAMPLE_Lib
 	
 			bool loop_end;				//Flag to finish acquisition loop
 			int p,q,r;					//Variable of the loop
-			string experi;
+			string Suffix;
 			string dir,name,type;
 	
 			int MaxEventNum = 0;
-			int[]	AcceptOvf = new int [ChList.Length];
+			int[]	MaxSizeCh = new int [ChList.Length];
 			int[]	EventNum = new int [ChList.Length];
 			string[][]	PatternName, EventLabel;
 			int[][]	Cycles, Sizes;
@@ -393,9 +393,9 @@ namespace WGFMU_SAMPLE_Lib
 			int CompleteCount;
 			int[]	CompleteFlag	=new int[ChList.Length];
 			int[]	ReadPointerSample =new int[ChList.Length];
-			int[]	MeasureStartPoint;
-			int[]	MeasureCurrentPoint;
-			int[]	ValidEventNum;
+			int[]	MeasuredSize;
+			int[]	TotalSize;
+			int[]	EventSize;
 			int[]	ValidSampleNum;
 	
 			int     DataNum;
@@ -427,8 +427,8 @@ namespace WGFMU_SAMPLE_Lib
 						if(MaxEventNum < PatternName[p].Length)
 							MaxEventNum = PatternName[p].Length;
 						//Get the max value of the number of valid data
-						if(AcceptOvf[p] < Sizes[p][q])
-							AcceptOvf[p] = Sizes[p][q];
+						if(MaxSizeCh[p] < Sizes[p][q])
+							MaxSizeCh[p] = Sizes[p][q];
 						//Allocate the measurement time memory
 						MeasureValue[p][q] = new double[Sizes[p][q]];
 						MeasureTimeS[p][q] = new double[Sizes[p][q]];
@@ -438,22 +438,22 @@ namespace WGFMU_SAMPLE_Lib
 					Disp[p].dataGridViewResult.ColumnCount = EventNum[p];
 					// No extra row here, since the time of each sample sits in its own column
 					// rather than in the row header.
-					Disp[p].dataGridViewResult.RowCount = AcceptOvf[p];
+					Disp[p].dataGridViewResult.RowCount = MaxSizeCh[p];
 					//Set display window title
 					Disp[p].Text="Channel "+ChList[p];
 					//Set the number of the measurement conditions at the measurement window column title and the save file name
 					for(q=0;q<PatternName[p].Length;q++)
 					{
-						experi = "_"+Cycles[p][q]+"_"+Loops[p][q]+"_"+Counts[p][q];	
+						Suffix = "_"+Cycles[p][q]+"_"+Loops[p][q]+"_"+Counts[p][q];	
 						ResultsFilename[p][q] = 
 							dir + "\\" +
-							name + "_" + EventLabel[p][q].Trim() + experi + "_" + ChList[p] + type;
-						experi = ":"+Cycles[p][q]+":"+Loops[p][q]+":"+Counts[p][q];
-						Disp[p].dataGridViewResult.Columns[q*2].HeaderText = EventLabel[p][q].Trim()+experi+" Time(s)";
-						Disp[p].dataGridViewResult.Columns[q*2+1].HeaderText = EventLabel[p][q].Trim()+experi.ToString()+" Value";
+							name + "_" + EventLabel[p][q].Trim() + Suffix + "_" + ChList[p] + type;
+						Suffix = ":"+Cycles[p][q]+":"+Loops[p][q]+":"+Counts[p][q];
+						Disp[p].dataGridViewResult.Columns[q*2].HeaderText = EventLabel[p][q].Trim()+Suffix+" Time(s)";
+						Disp[p].dataGridViewResult.Columns[q*2+1].HeaderText = EventLabel[p][q].Trim()+Suffix.ToString()+" Value";
 					}
 					//Preparing the timing display area by events title
-					for(q=0;q<AcceptOvf[p];q++)
+					for(q=0;q<MaxSizeCh[p];q++)
 					{
 						Disp[p].dataGridViewResult.Rows[q].HeaderCell.Value=q.ToString();
 					}
@@ -475,10 +475,10 @@ namespace WGFMU_SAMPLE_Lib
 				#endregion
     			#region // Aquisition data acquisition setting parameters 
 				loop_end = false;
-				ValidEventNum = new int[ChList.Length];
+				EventSize = new int[ChList.Length];
 				ValidSampleNum = new int[ChList.Length];
-				MeasureStartPoint = new int[ChList.Length];
-				MeasureCurrentPoint = new int[ChList.Length];
+				MeasuredSize = new int[ChList.Length];
+				TotalSize = new int[ChList.Length];
 				DataNum = 0;
 
 				#endregion 
@@ -515,19 +515,19 @@ namespace WGFMU_SAMPLE_Lib
 						for(p=0;p<ChList.Length;p++){
 							//Get the number of the specified channel's measured data recording
 							if(q < PatternName[p].Length){
-								ValidEventNum[p] = Sizes[p][q];
+								EventSize[p] = Sizes[p][q];
 								ValidSampleNum[p]=0;
-								ret = WGFMU.getMeasureValueSize(ChList[p],ref MeasureStartPoint[p],ref MeasureCurrentPoint[p]);
+								ret = WGFMU.getMeasureValueSize(ChList[p],ref MeasuredSize[p],ref TotalSize[p]);
 								if(ret < 0)
 									throw new WGFMULibException(ret,"");
 								// Turns the channel-wide count into a count for event q, clamped
 								// to 0..the event size just below.
-								MeasureStartPoint[p] -= Offsets[p][q];
-								if(MeasureStartPoint[p] < 0)
-									MeasureStartPoint[p] = 0;
-								if(MeasureStartPoint[p] > ValidEventNum[p] )
-									MeasureStartPoint[p] = ValidEventNum[p] ;
-								DataNum=MeasureStartPoint[p]-ValidSampleNum[p];
+								MeasuredSize[p] -= Offsets[p][q];
+								if(MeasuredSize[p] < 0)
+									MeasuredSize[p] = 0;
+								if(MeasuredSize[p] > EventSize[p] )
+									MeasuredSize[p] = EventSize[p] ;
+								DataNum=MeasuredSize[p]-ValidSampleNum[p];
 								//Saving data process (if there is data)
 								if(DataNum > 0){
 									//Retrieve a measured result from the specified channel
@@ -549,9 +549,9 @@ namespace WGFMU_SAMPLE_Lib
 									//Write a file
 									UpdateChannelResultsFile(ResultsFilename[p][q],ValidSampleNum[p], DataNum, ref MeasureTimeS[p][q], ref MeasureValue[p][q]);
 									//Update the number of the measurement event and the measurement point
-									ValidSampleNum[p] = MeasureStartPoint[p];
+									ValidSampleNum[p] = MeasuredSize[p];
 									DataNum = 0;
-									if(ValidSampleNum[p] == ValidEventNum[p])
+									if(ValidSampleNum[p] == EventSize[p])
 									{
 										CompleteFlag[p]=1;
 									}else
@@ -639,20 +639,20 @@ namespace WGFMU_SAMPLE_Lib
 
 			int		ch, p, i;
 			int		NumPattern = 0;							//Number of patterns
-			int		NumDataAcce = 0;						//Valid data number
+			int		NumData = 0;						//Valid data number
 			string	str;
 
 			try
 			{
 				//Valid pattern number serch
 				for(ch=0;ch<ChannelList.Length;ch++){
-					// NumPattern and NumDataAcce are the largest counts over all channels, so the
+					// NumPattern and NumData are the largest counts over all channels, so the
 					// table is wide and tall enough for the biggest channel.
 					if(NumPattern < PatternLabel[ch].Length)
 						NumPattern = PatternLabel[ch].Length;
 					for(p=0;p<PatternLabel[ch].Length;p++){
-						if(NumDataAcce < MeasuredTime[ch][p].Length)
-							NumDataAcce = MeasuredTime[ch][p].Length;
+						if(NumData < MeasuredTime[ch][p].Length)
+							NumData = MeasuredTime[ch][p].Length;
 					}
 				}
 				//Label write
@@ -676,7 +676,7 @@ namespace WGFMU_SAMPLE_Lib
 				}
 				sw.WriteLine("");
 				//Data Write
-				for(i=0;i<NumDataAcce;i++){
+				for(i=0;i<NumData;i++){
 					for(ch=0;ch<ChannelList.Length;ch++){
 						for(p=0;p<NumPattern;p++){
 							//The file write (channel, measured time, value)

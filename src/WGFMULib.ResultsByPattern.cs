@@ -30,7 +30,7 @@ namespace WGFMU_SAMPLE_Lib
 
             int MaxEventCount = 0;
             int[] EventCount = new int[ChList.Length];
-            int[] EventCountTmp = new int[ChList.Length];
+            int[] MaxBlockSize = new int[ChList.Length];
 
             string[][] PatternNames,EventNames;
             int[][] Counts,Cycles,Offsets;
@@ -174,7 +174,7 @@ namespace WGFMU_SAMPLE_Lib
 
                         for (j = 0; j < EventCount[i]; j++)
                         {
-                            if (EventCountTmp[i] < BlockSize[i][j]) EventCountTmp[i] = BlockSize[i][j];
+                            if (MaxBlockSize[i] < BlockSize[i][j]) MaxBlockSize[i] = BlockSize[i][j];
                             MeasValue[i][j] = new double[BlockSize[i][j]];
                             PatternTime[i][j] = new double[BlockSize[i][j]];
                         }
@@ -182,7 +182,7 @@ namespace WGFMU_SAMPLE_Lib
                         ColumnCount[i] = EventCount[i] * 2;
 
                         dataview[i].dataGridViewResult.ColumnCount = ColumnCount[i];
-                        dataview[i].dataGridViewResult.RowCount = EventCountTmp[i];
+                        dataview[i].dataGridViewResult.RowCount = MaxBlockSize[i];
 
                         dataview[i].Text = "Channel " + ChList[i];
 
@@ -194,7 +194,7 @@ namespace WGFMU_SAMPLE_Lib
                         }
 
 
-                        for (j = 0; j < EventCountTmp[i]; j++)
+                        for (j = 0; j < MaxBlockSize[i]; j++)
                         {
                             dataview[i].dataGridViewResult.Rows[j].HeaderCell.Value = j.ToString();
                         }
@@ -436,7 +436,7 @@ namespace WGFMU_SAMPLE_Lib
             const string FuncName = "NBTISaveResultsByPatternToFile";
 
             int i, j, k;
-            int ch_max = 0, filecount_max = 0;
+            int NumPattern = 0, NumData = 0;
             double Time_Diff=0;
            
             string S;
@@ -446,11 +446,11 @@ namespace WGFMU_SAMPLE_Lib
                 // ***** 2015/3/20 add Eliminate null data form scan result
                 for (i = 0; i < ChannelList.Length; i++)
                 {
-                    if (ch_max < PatternLabel[i].Length) ch_max = PatternLabel[i].Length;
+                    if (NumPattern < PatternLabel[i].Length) NumPattern = PatternLabel[i].Length;
 
                     for (j = 0; j < PatternLabel[i].Length; j++)
                     {
-                        if (filecount_max < MeasuredTime[i][j].Length) filecount_max = MeasuredTime[i][j].Length;
+                        if (NumData < MeasuredTime[i][j].Length) NumData = MeasuredTime[i][j].Length;
                     }
                 }
 
@@ -459,7 +459,7 @@ namespace WGFMU_SAMPLE_Lib
                 streamWriter.WriteLine("<Results>");
 
 
-                if (ch_max != 0)
+                if (NumPattern != 0)
                 {
                     streamWriter.Write(" ");
                     streamWriter.Write(",");
@@ -467,7 +467,7 @@ namespace WGFMU_SAMPLE_Lib
 
                 for (i = 0; i < ChannelList.Length; i++)
                 {
-                    for (j = 0; j < ch_max; j++)
+                    for (j = 0; j < NumPattern; j++)
                     {
                         if (j < PatternLabel[i].Length)
                         {
@@ -479,7 +479,7 @@ namespace WGFMU_SAMPLE_Lib
                 }
 
                 streamWriter.WriteLine("");
-                if (ch_max != 0)
+                if (NumPattern != 0)
                 {
                     streamWriter.Write("Time (s)");
                     streamWriter.Write(",");
@@ -487,7 +487,7 @@ namespace WGFMU_SAMPLE_Lib
 
                 for (i = 0; i < ChannelList.Length; i++)
                 {
-                    for (j = 0; j < ch_max; j++)
+                    for (j = 0; j < NumPattern; j++)
                     {
                         if (j < PatternLabel[i].Length)
                         {
@@ -501,7 +501,7 @@ namespace WGFMU_SAMPLE_Lib
                 streamWriter.WriteLine("");
 
                 // ****  Save Datas Separeted by comma evern event ****//
-                for (k = 0; k < filecount_max; k++)
+                for (k = 0; k < NumData; k++)
                 {
                     for (i = 0; i < ChannelList.Length; i++)
                     {
@@ -522,7 +522,7 @@ namespace WGFMU_SAMPLE_Lib
 
                     for (i = 0; i < ChannelList.Length; i++)
                     {
-                        for (j = 0; j < ch_max; j++)
+                        for (j = 0; j < NumPattern; j++)
                         {
                             if (j < PatternLabel[i].Length)
                             {
@@ -622,7 +622,7 @@ namespace WGFMU_SAMPLE_Lib
 
             int MaxEventCount = 0;
             int[] EventCount = new int[ChList.Length];
-            int[] EventCountTmp = new int[ChList.Length];
+            int[] MaxBlockSize = new int[ChList.Length];
 
             string[][] PatternNames, EventNames;
             int[][] Counts, Cycles, Offsets;
@@ -790,14 +790,14 @@ namespace WGFMU_SAMPLE_Lib
 
                         for (j = 0; j < EventCount[i]; j++)
                         {
-                            if (EventCountTmp[i] < BlockSize[i][j]) EventCountTmp[i] = BlockSize[i][j];
+                            if (MaxBlockSize[i] < BlockSize[i][j]) MaxBlockSize[i] = BlockSize[i][j];
                             MeasValue[i][j] = new double[BlockSize[i][j]];
                             PatternTime[i][j] = new double[BlockSize[i][j]];
                         }
 
                         CountPerScan[i] = EventCount[i];    // from 1.1.10-1
                         dataview[i].dataGridViewResult.ColumnCount = CountPerScan[i];    // from 1.1.10-1
-                        dataview[i].dataGridViewResult.RowCount = EventCountTmp[i] + 1;
+                        dataview[i].dataGridViewResult.RowCount = MaxBlockSize[i] + 1;
 
                         dataview[i].Text = "Channel " + ChList[i];
 

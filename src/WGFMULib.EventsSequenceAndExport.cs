@@ -1030,9 +1030,8 @@ namespace WGFMU_SAMPLE_Lib
 						SetSweepMeasEvent(RevPatternN,RevEventN,SweepOrigin,StepNum0,StartHold0,SweepTermHold,Termination,RawData);
 					}
 
-					// Merging joins Rev after Fwd into PatternName. The last argument is a fixed
-					// value passed through to the driver unchanged.
-					Status = WGFMU.createMergedPattern(PatternName,FwdPatternN,RevPatternN,9000);
+					// Merging joins Rev after Fwd into PatternName.
+					Status = WGFMU.createMergedPattern(PatternName,FwdPatternN,RevPatternN,WGFMU.WGFMU_AXIS_TIME);
 					if(Status != 0) 
 					{
 						throw new WGFMULibException(Status,"");

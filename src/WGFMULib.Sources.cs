@@ -384,8 +384,8 @@ namespace WGFMU_SAMPLE_Lib
                         SetSweepMeasEvent(PatternName1, MeasEventName1, Hold1, StepNum1, MeasDelay1, AveragingTime1, StepDelay1, RawData);
                     }
 
-                    // The Fwd and Rev patterns are joined into PatternName using mode 9000.
-                    ERROR_CODE = WGFMU.createMergedPattern(PatternName, "Fwd" + PatternName, "Rev" + PatternName, 9000);
+                    // The Fwd and Rev patterns are joined into PatternName along the time axis.
+                    ERROR_CODE = WGFMU.createMergedPattern(PatternName, "Fwd" + PatternName, "Rev" + PatternName, WGFMU.WGFMU_AXIS_TIME);
 
                     if (ERROR_CODE != 0)
                     {
@@ -797,7 +797,7 @@ namespace WGFMU_SAMPLE_Lib
 
                     // A non-zero merge result is raised as a driver error. The empty message makes
                     // the handler below read the driver's text.
-                    ERROR_CODE = WGFMU.createMergedPattern(PatternName, "Fwd" + PatternName, "Rev" + PatternName, 9000);
+                    ERROR_CODE = WGFMU.createMergedPattern(PatternName, "Fwd" + PatternName, "Rev" + PatternName, WGFMU.WGFMU_AXIS_TIME);
 
                     if (ERROR_CODE != 0)
                     {
@@ -1211,7 +1211,7 @@ namespace WGFMU_SAMPLE_Lib
                     }
 
                     // This merge call matches the other dual sweeps.
-                    ERROR_CODE = WGFMU.createMergedPattern(PatternName, "Fwd" + PatternName, "Rev" + PatternName, 9000);
+                    ERROR_CODE = WGFMU.createMergedPattern(PatternName, "Fwd" + PatternName, "Rev" + PatternName, WGFMU.WGFMU_AXIS_TIME);
 
                     if (ERROR_CODE != 0)
                     {
@@ -1638,8 +1638,8 @@ namespace WGFMU_SAMPLE_Lib
                         SetSweepMeasEvent(PatternName1, MeasEventName1, SetupTime1, StepNum1, MeasDelay1, AveragingTime1, PulsePeriod - MeasDelay - AveragingTime, RawData);
                     }
 
-                    // The Fwd and Rev halves are merged under PatternName using mode 9000.
-                    ERROR_CODE = WGFMU.createMergedPattern(PatternName, "Fwd" + PatternName, "Rev" + PatternName, 9000);
+                    // The Fwd and Rev halves are merged under PatternName along the time axis.
+                    ERROR_CODE = WGFMU.createMergedPattern(PatternName, "Fwd" + PatternName, "Rev" + PatternName, WGFMU.WGFMU_AXIS_TIME);
 
                     if (ERROR_CODE != 0)
                     {

@@ -39,7 +39,6 @@ namespace WGFMU_SAMPLE_Lib
 			double Unit = 0.0;
 			double TotalDuration = 0.0;
 			double MinimumIntervalTime = 0.0;
-			int RawDataF;
 
 			try 
 			{
@@ -54,8 +53,7 @@ namespace WGFMU_SAMPLE_Lib
 				// samples spaced InitialInterval apart, each averaged over AveragingTime.
 				if(SamplingMode == 0)
 				{
-					RawDataF = RawData;
-					Status  = WGFMU.setMeasureEvent(PatternName, MeasEventName, MeasurementDelay ,SamplingPoints, InitialInterval, AveragingTime,RawDataF);
+					Status  = WGFMU.setMeasureEvent(PatternName, MeasEventName, MeasurementDelay ,SamplingPoints, InitialInterval, AveragingTime,RawData);
 					if(Status != 0) 
 					{
 						throw new WGFMULibException(Status,"");
@@ -97,10 +95,9 @@ namespace WGFMU_SAMPLE_Lib
 					{
 						time = TotalDuration * i;
 						time = MeasurementDelay + InitialInterval*(Math.Pow(TimeStamp,time) - 1.0);
-						RawDataF = RawData;
 						// For a single point the interval argument has no spacing effect, so
 						// AveragingTime is passed in that position as well.
-						Status  = WGFMU.setMeasureEvent(PatternName, MeasEventName , time ,1, AveragingTime,AveragingTime,RawDataF); 
+						Status  = WGFMU.setMeasureEvent(PatternName, MeasEventName , time ,1, AveragingTime,AveragingTime,RawData); 
 						if(Status != 0) 
 						{
 							throw new WGFMULibException(Status,"");
@@ -158,7 +155,6 @@ namespace WGFMU_SAMPLE_Lib
 			int Status = 0;
 			string StrFunctionName = " CreateSweepMeasEvent";
 			double Start,Interval;
-			int StepCount,RawDataF;
 
 			try
 			{
@@ -169,9 +165,7 @@ namespace WGFMU_SAMPLE_Lib
 				// 2e-6 + 1e-6 gives 4 µs between measurements. This must match the Dwell plus Rise
 				// used when the waveform is built.
 				Interval = MeasurementDelay+AveragingTime+StepDelay;
-				StepCount = StepNum;
-				RawDataF = RawData;
-				Status = WGFMU.setMeasureEvent(PatternName, MeasEventName,  Start, StepCount , Interval, AveragingTime,RawDataF); 
+				Status = WGFMU.setMeasureEvent(PatternName, MeasEventName,  Start, StepNum , Interval, AveragingTime,RawData); 
 				if(Status != 0) 
 				{
 					throw new WGFMULibException(Status,"");
@@ -716,7 +710,6 @@ namespace WGFMU_SAMPLE_Lib
 		public void ValidatePattern (ref int[] ChannelList)
 		{
 			string StrFunctionName = "ValidatePattern()";
-			string TExT = "TEXT";	
 			string SaveFileName = "";
 			DialogResult result = DialogResult.None;
 			SAVEFILEMODE frmMod = new SAVEFILEMODE();
@@ -729,7 +722,7 @@ namespace WGFMU_SAMPLE_Lib
 			
 				if(result == DialogResult.OK)
 				{
-					GetSaveFileName(TExT,out SaveFileName);
+					GetSaveFileName("TEXT",out SaveFileName);
 					// An empty name means the save dialog was cancelled, and nothing is exported.
 					if(SaveFileName != "")
 					{

@@ -503,13 +503,9 @@ namespace WGFMU_SAMPLE_Lib
             Double pSourceToBaseTransient;
             Double pBaseHold;
             Double pMeasureDelay;
-            Double pMeasureAverage;
             Double pDelay;
             Double pTermV;
             Double pMeasOrigin;
-            Int32 pSamplingMode;
-            Double pMeasInterval;
-            Int32 pMeasPoint;
             // The RawData argument of every SetSamplingMeasEvent call in this method.
             Int32 RawData = 12000;
 
@@ -546,16 +542,12 @@ namespace WGFMU_SAMPLE_Lib
                     // Step0's event time counts from Step0's own start, so the init hold and the
                     // transition are included.
                     pMeasureDelay = pBase + MeasDelay + InitHold + InitToMeasTransient;
-                    pMeasureAverage = AveragingTime;
                     pMeasOrigin = StepDelay;
                     CreateStepWaveform(wStep0, pInitV, pInitHold, pInitToMeasTransient, pStressV, pBase, pOtfMeasEdge, pSourceV, pDelay, pSourceToBaseTransient, pTermV, pBaseHold);
 
                     if (MeasEnable == 1)
                     {
                         wStepEvent0 = MeasEventName + "0";
-                        pSamplingMode = 0;
-                        pMeasInterval = AveragingTime;
-                        pMeasPoint = 1;
                         SetSamplingMeasEvent(wStep0, wStepEvent0, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, RawData);
                     }
 
@@ -577,15 +569,11 @@ namespace WGFMU_SAMPLE_Lib
 
                     //when sequenceDelay < 0, delay should be modified in Step1.Step2
                     pMeasureDelay = MeasDelay;
-                    pMeasureAverage = AveragingTime;
                     pMeasOrigin = StepDelay;
                     CreateStepWaveform(wStep1, pInitV, pInitHold, pInitToMeasTransient, pStressV, pBase, pOtfMeasEdge, pSourceV, pDelay, pSourceToBaseTransient, pTermV, pBaseHold);
                     if (MeasEnable == 1)
                     {
                         wStepEvent1 = MeasEventName + "1";
-                        pSamplingMode = 0;
-                        pMeasInterval = AveragingTime;
-                        pMeasPoint = 1;
                         SetSamplingMeasEvent(wStep1, wStepEvent1, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, RawData);
                     }
 
@@ -614,16 +602,12 @@ namespace WGFMU_SAMPLE_Lib
                     // pBase was set to 0 in the Step1 setup and has not changed, so this equals
                     // MeasDelay.
                     pMeasureDelay = pBase + MeasDelay;
-                    pMeasureAverage = AveragingTime;
                     pMeasOrigin = StepDelay;
 
                     CreateStepWaveform(wStep2, pInitV, pInitHold, pInitToMeasTransient, pStressV, pBase, pOtfMeasEdge, pSourceV, pDelay, pSourceToBaseTransient, pTermV, pBaseHold);
                     if (MeasEnable == 1)
                     {
                         wStepEvent2 = MeasEventName + "2";
-                        pSamplingMode = 0;
-                        pMeasInterval = AveragingTime;
-                        pMeasPoint = 1;
                         SetSamplingMeasEvent(wStep2, wStepEvent2, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, RawData);
                     }
 
@@ -674,16 +658,12 @@ namespace WGFMU_SAMPLE_Lib
                     pSourceToBaseTransient = 0;
                     pBaseHold = 0;
                     pMeasureDelay = pBase + MeasDelay + InitHold + InitToMeasTransient;
-                    pMeasureAverage = AveragingTime;
                     pMeasOrigin = StepDelay;
 
                     CreateStepWaveform(wStep0, pInitV, pInitHold, pInitToMeasTransient, pStressV, pBase, pOtfMeasEdge, pSourceV, pDelay, pSourceToBaseTransient, pTermV, pBaseHold);
                     if (MeasEnable == 1)
                     {
                         wStepEvent0 = MeasEventName + "0";
-                        pSamplingMode = 0;
-                        pMeasInterval = AveragingTime;
-                        pMeasPoint = 1;
                         SetSamplingMeasEvent(wStep0, wStepEvent0, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, RawData);
                     }
 
@@ -703,16 +683,12 @@ namespace WGFMU_SAMPLE_Lib
 
                     //when sequenceDelay < 0, delay should be modified in Step1.Step2
                     pMeasureDelay = MeasDelay;
-                    pMeasureAverage = AveragingTime;
                     pMeasOrigin = StepDelay;
                     CreateStepWaveform(wStep1, pInitV, pInitHold, pInitToMeasTransient, pStressV, pBase, pOtfMeasEdge, pSourceV, pDelay, pSourceToBaseTransient, pTermV, pBaseHold);
 
                     if (MeasEnable == 1)
                     {
                         wStepEvent1 = MeasEventName + "1";
-                        pSamplingMode = 0;
-                        pMeasInterval = AveragingTime;
-                        pMeasPoint = 1;
                         SetSamplingMeasEvent(wStep1, wStepEvent1, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, RawData);
                     }
 
@@ -739,16 +715,12 @@ namespace WGFMU_SAMPLE_Lib
                     pTermV = TermV;
                     pSourceToBaseTransient = MeasToTermTransient;
                     pMeasureDelay = pBase + MeasDelay;
-                    pMeasureAverage = AveragingTime;
                     pMeasOrigin = StepDelay;
                     CreateStepWaveform(wStep2, pInitV, pInitHold, pInitToMeasTransient, pStressV, pBase, pOtfMeasEdge, pSourceV, pDelay, pSourceToBaseTransient, pTermV, pBaseHold);
 
                     if (MeasEnable == 1)
                     {
                         wStepEvent2 = MeasEventName + "2";
-                        pSamplingMode = 0;
-                        pMeasInterval = AveragingTime;
-                        pMeasPoint = 1;
                         SetSamplingMeasEvent(wStep2, wStepEvent2, 0, AveragingTime, 1, AveragingTime, pMeasureDelay, RawData);
                     }
 

@@ -196,7 +196,6 @@ namespace WGFMU_SAMPLE_Lib
                                     {
                                         throw new WGFMULibException(Status, "");
                                     }
-                                    Time[i][ValueIndex[i]] = Time[i][ValueIndex[i]];
                                     ValueIndex[i] = ValueIndex[i] + 1;
                                 }
                                 RetriveNum[i] = ValueIndex[i];
@@ -289,30 +288,6 @@ namespace WGFMU_SAMPLE_Lib
             int[] DataSize = new int[ChannelList.Length];
             Time = new double[ChannelList.Length][];
             Value = new double[ChannelList.Length][];
-            int[] ValueIndex = new int[ChannelList.Length];
-            int[] ValueStatus = new int[ChannelList.Length];
-            int[] Status_Flag = new int[ChannelList.Length];
-            int[] FirstNewIndex = new int[ChannelList.Length];
-            int[] DataNum = new int[ChannelList.Length];
-            string[] FilenameCh = new string[ChannelList.Length];
-            int[] RetriveNum = new int[ChannelList.Length];
-            
-  
-            int MaxSize = 0;
-
-            for (i = 0; i < ChannelList.Length; i++)
-            {
-                ValueIndex[i] = 0;
-                ValueStatus[i] = 0;
-                
-                Status_Flag[i] = 0;
-                RetriveNum[i] = 0;
-
-                FirstNewIndex[i] = 0;                //内部カウンタのチャンネルごとの保持
-                RetriveNum[i] = 0;
-            }
-
-  
 
             try
             {
@@ -328,10 +303,6 @@ namespace WGFMU_SAMPLE_Lib
                     }
                     Time[i] = new double[DataSize[i]];
                     Value[i] = new double[DataSize[i]];
-                    if (MaxSize < DataSize[i])
-                    {
-                        MaxSize = DataSize[i];
-                    }
                 }
 
                 // Blocks until the sequence completes. Nothing is read before this returns.

@@ -80,7 +80,6 @@ namespace WGFMU_SAMPLE_Lib
 			
 			int CompleteCount;
 			int[]	CompleteFlag	=new int[ChList.Length];
-			int[]	ReadPointerSample =new int[ChList.Length];
 			int[]	MeasuredSize;
 			int[]	TotalSize;
 			int[]	EventSize;
@@ -262,7 +261,7 @@ namespace WGFMU_SAMPLE_Lib
 									//Preparing the measured result display window
 									for(r=0;r<DataNum;r++){
 										//Show the start time of the event in the first row
-										if(ReadPointerSample[p] + r == 0)
+										if(r == 0)
 											Disp[p].dataGridViewResult[q,0].Value = DoubleToTrimedString(MeasureTimeS[p][q][0] - MeasureTimeEach[p][0]);
 										// Sample r goes to row r+1, under the start-time row.
 										Disp[p].dataGridViewResult[q,ValidSampleNum[p] + r + 1].Value = DoubleToTrimedString(MeasureValue[p][q][ValidSampleNum[p] + r]);
@@ -392,7 +391,6 @@ namespace WGFMU_SAMPLE_Lib
 			
 			int CompleteCount;
 			int[]	CompleteFlag	=new int[ChList.Length];
-			int[]	ReadPointerSample =new int[ChList.Length];
 			int[]	MeasuredSize;
 			int[]	TotalSize;
 			int[]	EventSize;

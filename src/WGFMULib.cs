@@ -85,11 +85,10 @@ namespace WGFMU_SAMPLE_Lib
         private Control ClearControlSettings(Control ApplicationForm)
         {
             int RowId;
-            ComboBox pComboBox = new ComboBox();
-            RadioButton pRadioButton = new RadioButton();
-            TextBox pTextBox = new TextBox();
-            CheckBox pCheckBox = new CheckBox();
-            DataGridView pDataGridView = new DataGridView();
+            ComboBox pComboBox;
+            RadioButton pRadioButton;
+            CheckBox pCheckBox;
+            DataGridView pDataGridView;
             
             try
             {
@@ -107,26 +106,26 @@ namespace WGFMU_SAMPLE_Lib
 
                     // The type comparison is exact, so controls derived from these types are left
                     // unchanged. Text boxes are set to "0", not emptied.
-                    if (pControl.GetType() == pTextBox.GetType())
+                    if (pControl.GetType() == typeof(TextBox))
                     {
                         pControl.Text = "0";
                     }
-                    else if (pControl.GetType() == pComboBox.GetType())
+                    else if (pControl.GetType() == typeof(ComboBox))
                     {
                         pComboBox = (ComboBox)pControl;
                         pComboBox.SelectedIndex = -1;
                     }
-                    else if (pControl.GetType() == pRadioButton.GetType())
+                    else if (pControl.GetType() == typeof(RadioButton))
                     {
                         pRadioButton = (RadioButton)pControl;
                         pRadioButton.Checked = false;
                     }
-                    else if (pControl.GetType() == pCheckBox.GetType())
+                    else if (pControl.GetType() == typeof(CheckBox))
                     {
                         pCheckBox = (CheckBox)pControl;
                         pCheckBox.Checked = false;
                     }
-                    else if (pControl.GetType() == pDataGridView.GetType())
+                    else if (pControl.GetType() == typeof(DataGridView))
                     {
                         pDataGridView = (DataGridView)pControl;
 

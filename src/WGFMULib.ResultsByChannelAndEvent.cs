@@ -369,7 +369,6 @@ namespace WGFMU_SAMPLE_Lib
             int i, j, k;
             int PatternNameMax = 0;
             int MeasuredTimeMax = 0;
-            string tmp;
 
             try
             {
@@ -400,11 +399,9 @@ namespace WGFMU_SAMPLE_Lib
                         {
                             // The event label is the name followed directly by cycle, loop and
                             // count, with no separator between them.
-                            tmp = EventNames[i][j] + Cycles[i][j].ToString() + Loops[i][j].ToString() + Counts[i][j].ToString() + " " + "Time [s]";
-                            sw.Write(tmp);
+                            sw.Write(EventNames[i][j] + Cycles[i][j].ToString() + Loops[i][j].ToString() + Counts[i][j].ToString() + " " + "Time [s]");
                             sw.Write(",");
-                            tmp = EventNames[i][j] + Cycles[i][j].ToString() + Loops[i][j].ToString() + Counts[i][j].ToString() + " " + "Value";
-                            sw.Write(tmp);
+                            sw.Write(EventNames[i][j] + Cycles[i][j].ToString() + Loops[i][j].ToString() + Counts[i][j].ToString() + " " + "Value");
                             sw.Write(",");
                         }
                     }
@@ -424,20 +421,14 @@ namespace WGFMU_SAMPLE_Lib
                                 // columns stay aligned.
                                 if (k < MeasuredTime[i][j].Length)
                                 {
-                                    tmp = DoubleToTrimedString(MeasuredTime[i][j][k]);
-                                    sw.Write(tmp);
+                                    sw.Write(DoubleToTrimedString(MeasuredTime[i][j][k]));
                                     sw.Write(",");
-                                    tmp = DoubleToTrimedString(MeasuredValue[i][j][k]);
-                                    sw.Write(tmp);
+                                    sw.Write(DoubleToTrimedString(MeasuredValue[i][j][k]));
                                     sw.Write(",");
                                 }
                                 else
                                 {
-                                    tmp = "";
-                                    sw.Write(tmp);
                                     sw.Write(",");
-                                    tmp = "";
-                                    sw.Write(tmp);
                                     sw.Write(",");
                                 }
                             }
@@ -492,7 +483,6 @@ namespace WGFMU_SAMPLE_Lib
             int i, j, k;
             int PatternNameMax = 0;
             int MeasuredTimeMax = 0;
-            string tmp;
 
             try
             {
@@ -527,8 +517,7 @@ namespace WGFMU_SAMPLE_Lib
                     {
                         if (j < PatternNames[i].Length)
                         {
-                            tmp = EventNames[i][j] + ":" + Cycles[i][j].ToString() + ":" + Loops[i][j].ToString() + ":" + Counts[i][j].ToString() + " " + "Value";
-                            sw.Write(tmp);
+                            sw.Write(EventNames[i][j] + ":" + Cycles[i][j].ToString() + ":" + Loops[i][j].ToString() + ":" + Counts[i][j].ToString() + " " + "Value");
                             sw.Write(",");
                         }
                     }
@@ -548,8 +537,7 @@ namespace WGFMU_SAMPLE_Lib
                         if (j < PatternNames[i].Length)
                         {
                             // Records each event's first time point in the second header row.
-                            tmp = DoubleToTrimedString(MeasuredTime[i][j][0]);  // Time[0]を記載しておく
-                            sw.Write(tmp);
+                            sw.Write(DoubleToTrimedString(MeasuredTime[i][j][0]));  // Time[0]を記載しておく
                             sw.Write(",");
                         }
                     }
@@ -564,8 +552,7 @@ namespace WGFMU_SAMPLE_Lib
                     {
                         if (k < PatternTimes[i].Length)
                         {
-                            tmp = DoubleToTrimedString(PatternTimes[i][k]);
-                            sw.Write(tmp);
+                            sw.Write(DoubleToTrimedString(PatternTimes[i][k]));
                             sw.Write(",");
                             // Only one time cell is written per row, so the loop stops at the
                             // first channel that has it.
@@ -580,14 +567,11 @@ namespace WGFMU_SAMPLE_Lib
                             {
                                 if (k < MeasuredTime[i][j].Length)
                                 {
-                                    tmp = DoubleToTrimedString(MeasuredValue[i][j][k]);
-                                    sw.Write(tmp);
+                                    sw.Write(DoubleToTrimedString(MeasuredValue[i][j][k]));
                                     sw.Write(",");
                                 }
                                 else
                                 {
-                                    tmp = "";
-                                    sw.Write(tmp);
                                     sw.Write(",");
                                 }
                             }

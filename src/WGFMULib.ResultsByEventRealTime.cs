@@ -638,7 +638,6 @@ namespace WGFMU_SAMPLE_Lib
 			int		ch, p, i;
 			int		NumPattern = 0;							//Number of patterns
 			int		NumData = 0;						//Valid data number
-			string	str;
 
 			try
 			{
@@ -663,11 +662,9 @@ namespace WGFMU_SAMPLE_Lib
 						//Label Write (measured time, value)
 						if(p < PatternLabel[ch].Length)
 						{
-							str = PatternLabel[ch][p] + " Time [s]";
-							sw.Write(str);
+							sw.Write(PatternLabel[ch][p] + " Time [s]");
 							sw.Write(",");
-							str = PatternLabel[ch][p] + " Value";
-							sw.Write(str);
+							sw.Write(PatternLabel[ch][p] + " Value");
 							sw.Write(",");
 						}
 					}
@@ -683,19 +680,13 @@ namespace WGFMU_SAMPLE_Lib
 								// Patterns with fewer samples are padded with empty cells so that
 								// the columns stay lined up.
 								if(i < MeasuredTime[ch][p].Length){
-									str = DoubleToTrimedString(MeasuredTime[ch][p][i]);
-									sw.Write(str);
+									sw.Write(DoubleToTrimedString(MeasuredTime[ch][p][i]));
 									sw.Write(",");
-									str = DoubleToTrimedString(MeasuredValue[ch][p][i]);
-									sw.Write(str);
+									sw.Write(DoubleToTrimedString(MeasuredValue[ch][p][i]));
 									sw.Write(",");
 								}
 							else{
-									str = "";
-									sw.Write(str);
 									sw.Write(",");
-									str = "";
-									sw.Write(str);
 									sw.Write(",");
 								}
 							}

@@ -439,7 +439,6 @@ namespace WGFMU_SAMPLE_Lib
             int NumPattern = 0, NumData = 0;
             double Time_Diff=0;
            
-            string S;
 
             try
             {
@@ -471,8 +470,7 @@ namespace WGFMU_SAMPLE_Lib
                     {
                         if (j < PatternLabel[i].Length)
                         {
-                            S = PatternLabel[i][j] + " Value";
-                            streamWriter.Write(S);
+                            streamWriter.Write(PatternLabel[i][j] + " Value");
                             streamWriter.Write(",");
                         }
                     }
@@ -491,8 +489,7 @@ namespace WGFMU_SAMPLE_Lib
                     {
                         if (j < PatternLabel[i].Length)
                         {
-                            S = DoubleToTrimedString(MeasuredTime[i][j][0]);
-                            streamWriter.Write(S);
+                            streamWriter.Write(DoubleToTrimedString(MeasuredTime[i][j][0]));
                             streamWriter.Write(",");
                         }
                     }
@@ -513,8 +510,7 @@ namespace WGFMU_SAMPLE_Lib
                             // 2015/3/20 Correction to avoid reference to null array (reference time difference only when there is a measurement label )
                             Time_Diff = MeasuredTime[i][j][k] - (MeasuredTime[i][j][0] - PatternTimes[i][0]);
 
-                            S = DoubleToTrimedString(Time_Diff);
-                            streamWriter.Write(S);
+                            streamWriter.Write(DoubleToTrimedString(Time_Diff));
                             streamWriter.Write(",");
                             break;
                         }
@@ -530,14 +526,11 @@ namespace WGFMU_SAMPLE_Lib
                                 // ***** 2015/3/20 add Eliminate null data form scan result
                                 if (k < MeasuredTime[i][j].Length)
                                 {
-                                    S = DoubleToTrimedString(MeasuredValue[i][j][k]);
-                                    streamWriter.Write(S);
+                                    streamWriter.Write(DoubleToTrimedString(MeasuredValue[i][j][k]));
                                     streamWriter.Write(",");
                                 }
                                 else
                                 {
-                                    S = "";
-                                    streamWriter.Write(S);
                                     streamWriter.Write(",");
                                 }
                             }

@@ -131,7 +131,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -191,7 +191,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -241,7 +241,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}		
 		}
@@ -301,7 +301,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -349,7 +349,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -395,7 +395,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -472,7 +472,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -644,7 +644,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -695,7 +695,7 @@ namespace WGFMU_SAMPLE_Lib
 			}
 			catch (System.Exception err) 
 			{
-				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}
@@ -759,7 +759,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 			finally
@@ -1051,7 +1051,7 @@ namespace WGFMU_SAMPLE_Lib
 			catch (System.Exception err) 
 			{
 				Close();
-				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName.ToString() + " : " + err.Message);
+				ErrMsg = new System.Text.StringBuilder(StrFunctionName + " : " + err.GetType().FullName + " : " + err.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR , ErrMsg.ToString());
 			}
 		}

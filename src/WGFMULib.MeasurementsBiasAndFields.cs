@@ -363,7 +363,7 @@ namespace WGFMU_SAMPLE_Lib
             {
                 Close();
                 ErrMsg = new StringBuilder(strFunctionName + " : " +
-                exception.GetType().FullName.ToString() + " : " +
+                exception.GetType().FullName + " : " +
                 exception.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
@@ -764,7 +764,7 @@ namespace WGFMU_SAMPLE_Lib
             {
                 Close();
                 ErrMsg = new StringBuilder(strFunctionName + " : " +
-                exception.GetType().FullName.ToString() + " : " +
+                exception.GetType().FullName + " : " +
                 exception.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
@@ -832,7 +832,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception exception)
             {
                 ErrMsg = new StringBuilder(strFunctionName + " : " +
-                exception.GetType().FullName.ToString() + " : " +
+                exception.GetType().FullName + " : " +
                 exception.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
@@ -917,7 +917,7 @@ namespace WGFMU_SAMPLE_Lib
             {
                 gpib.Close();
                 ErrMsg = new StringBuilder(strFunctionName + " : " +
-                exception.GetType().FullName.ToString() + " : " +
+                exception.GetType().FullName + " : " +
                 exception.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
@@ -986,7 +986,7 @@ namespace WGFMU_SAMPLE_Lib
             {
                 gpib.Close();
                 ErrMsg = new StringBuilder(strFunctionName + " : " +
-                exception.GetType().FullName.ToString() + " : " +
+                exception.GetType().FullName + " : " +
                 exception.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }

@@ -270,7 +270,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ee)
             {
                 Progress.Close();
-                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
+                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName + " : " + ee.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -349,7 +349,7 @@ namespace WGFMU_SAMPLE_Lib
             }
             catch (Exception ee)
             {
-                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
+                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName + " : " + ee.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
 
@@ -462,7 +462,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ee)
             {
                 Close();
-                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
+                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName + " : " + ee.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
             finally
@@ -603,7 +603,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ee)
             {
                 Close();
-                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
+                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName + " : " + ee.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
             finally
@@ -698,7 +698,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ee)
             {
                 Close();
-                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
+                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName + " : " + ee.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
 
             }
@@ -751,7 +751,7 @@ namespace WGFMU_SAMPLE_Lib
                 fi = new System.IO.FileInfo(FileName);
                 strDirectoryName = fi.DirectoryName;
                 strFileName = fi.Name;
-                strFileExtension = fi.Extension.ToString();
+                strFileExtension = fi.Extension;
                 // Strips the extension. For example "run.csv" becomes "run".
                 strFileName = strFileName.Remove(strFileName.Length - strFileExtension.Length);
 
@@ -796,8 +796,8 @@ namespace WGFMU_SAMPLE_Lib
                         DATA[i].dataGridViewResult.Columns[j * 2].SortMode = DataGridViewColumnSortMode.NotSortable;
                         DATA[i].dataGridViewResult.Columns[j * 2 + 1].SortMode = DataGridViewColumnSortMode.NotSortable;
                         s = ":" + cycle[i][j].ToString() + ":" + loop[i][j].ToString() + ":" + count[i][j].ToString();
-                        DATA[i].dataGridViewResult.Columns[j * 2].HeaderText = event_name[i][j].Trim() + s.ToString() + " Time(s)";
-                        DATA[i].dataGridViewResult.Columns[j * 2 + 1].HeaderText = event_name[i][j].Trim() + s.ToString() + " Value";
+                        DATA[i].dataGridViewResult.Columns[j * 2].HeaderText = event_name[i][j].Trim() + s + " Time(s)";
+                        DATA[i].dataGridViewResult.Columns[j * 2 + 1].HeaderText = event_name[i][j].Trim() + s + " Value";
                     }
 
                     for (j = 0; j < MaxSizeCh[i]; j++)
@@ -920,7 +920,7 @@ namespace WGFMU_SAMPLE_Lib
             {
                 Progress.Close();
                 Close();
-                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName.ToString() + " : " + ee.Message);
+                ErrMsg = new StringBuilder(FunctionName + " : " + ee.GetType().FullName + " : " + ee.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }

@@ -93,7 +93,7 @@ namespace WGFMU_SAMPLE_Lib
 				f = new System.IO.FileInfo(FileName);
 				dir = f.DirectoryName;
 				name = f.Name;
-				type = f.Extension.ToString();
+				type = f.Extension;
 				// Removes the extension so each event file can be named
 				// name_label_accuracy_time_count_channel.ext. Example: "C:\r\out.csv" gives dir
 				// "C:\r", name "out", type ".csv".
@@ -148,7 +148,7 @@ namespace WGFMU_SAMPLE_Lib
 							dir + "\\" +
 							name + "_" + EventLabel[p][q].Trim() + Suffix + "_" + ChList[p] + type;
 						Suffix = ":"+Cycles[p][q]+":"+Loops[p][q]+":"+Counts[p][q];
-						Disp[p].dataGridViewResult.Columns[q].HeaderText = EventLabel[p][q].Trim()+Suffix.ToString()+" Value";
+						Disp[p].dataGridViewResult.Columns[q].HeaderText = EventLabel[p][q].Trim()+Suffix+" Value";
 					}
 					//Preparing the timing display area by events title
 					Disp[p].dataGridViewResult.Rows[0].HeaderCell.Value="Time (s)";
@@ -351,7 +351,7 @@ namespace WGFMU_SAMPLE_Lib
 				//Process possible exception errors other than WGFMULibException exception errors
 				Progress.Close();
 				Close();
-				ErrMsg = new StringBuilder(FuncName + " : " + e.GetType().FullName.ToString() + " : " +  e.Message);
+				ErrMsg = new StringBuilder(FuncName + " : " + e.GetType().FullName + " : " +  e.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
 			}
 			#endregion
@@ -404,7 +404,7 @@ namespace WGFMU_SAMPLE_Lib
 				f = new System.IO.FileInfo(FileName);
 				dir = f.DirectoryName;
 				name = f.Name;
-				type = f.Extension.ToString();
+				type = f.Extension;
 				name = name.Remove(name.Length - type.Length);
 
 				//Acquire Event setting information
@@ -448,7 +448,7 @@ namespace WGFMU_SAMPLE_Lib
 							name + "_" + EventLabel[p][q].Trim() + Suffix + "_" + ChList[p] + type;
 						Suffix = ":"+Cycles[p][q]+":"+Loops[p][q]+":"+Counts[p][q];
 						Disp[p].dataGridViewResult.Columns[q*2].HeaderText = EventLabel[p][q].Trim()+Suffix+" Time(s)";
-						Disp[p].dataGridViewResult.Columns[q*2+1].HeaderText = EventLabel[p][q].Trim()+Suffix.ToString()+" Value";
+						Disp[p].dataGridViewResult.Columns[q*2+1].HeaderText = EventLabel[p][q].Trim()+Suffix+" Value";
 					}
 					//Preparing the timing display area by events title
 					for(q=0;q<MaxSizeCh[p];q++)
@@ -619,7 +619,7 @@ namespace WGFMU_SAMPLE_Lib
 				//Process possible exception errors other than WGFMULibException exception errors
 				Progress.Close();
 				Close();
-				ErrMsg = new StringBuilder(FuncName + " : " + e.GetType().FullName.ToString() + " : " +  e.Message);
+				ErrMsg = new StringBuilder(FuncName + " : " + e.GetType().FullName + " : " +  e.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
 			}
 			#endregion
@@ -721,7 +721,7 @@ namespace WGFMU_SAMPLE_Lib
 			{
 				//Process possible exception errors other than WGFMULibException exception errors
 				Close();
-				ErrMsg = new StringBuilder(FuncName + " : " + e.GetType().FullName.ToString() + " : " +  e.Message);
+				ErrMsg = new StringBuilder(FuncName + " : " + e.GetType().FullName + " : " +  e.Message);
 				throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
 			}
 			finally

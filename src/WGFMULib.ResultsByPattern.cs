@@ -63,7 +63,7 @@ namespace WGFMU_SAMPLE_Lib
                 fi = new System.IO.FileInfo(FileName);
                 FileDir = fi.DirectoryName;
                 FileBase = fi.Name;
-                Extension = fi.Extension.ToString();
+                Extension = fi.Extension;
                 FileBase = FileBase.Remove(FileBase.Length - Extension.Length);
 
                 // **** Assemble measurement informations regarding patterns ****//
@@ -419,7 +419,7 @@ namespace WGFMU_SAMPLE_Lib
                 WGFMUProgress.Close();
                 this.Close();
 
-                ErrMsg = new StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new StringBuilder(FuncName + " : " + ex.GetType().FullName + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
 
             }
@@ -584,7 +584,7 @@ namespace WGFMU_SAMPLE_Lib
 
                 ////Close for abnormal handling
                 this.Close();
-                ErrMsg = new StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new StringBuilder(FuncName + " : " + ex.GetType().FullName + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
 
             }
@@ -652,7 +652,7 @@ namespace WGFMU_SAMPLE_Lib
                 fi = new System.IO.FileInfo(FileName);
                 FileDir = fi.DirectoryName;
                 FileBase = fi.Name;
-                Extension = fi.Extension.ToString();
+                Extension = fi.Extension;
                 FileBase = FileBase.Remove(FileBase.Length - Extension.Length);
 
                 // **** Assemble measurement informations regarding patterns ****//
@@ -1035,7 +1035,7 @@ namespace WGFMU_SAMPLE_Lib
                 WGFMUProgress.Close();
                 this.Close();
 
-                ErrMsg = new StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new StringBuilder(FuncName + " : " + ex.GetType().FullName + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
 
             }

@@ -427,7 +427,7 @@ namespace WGFMU_SAMPLE_Lib
                 // Close() runs before ErrMsg is touched.
                 Close();
                 ErrMsg = new StringBuilder(strFuncName + " : " 
-                                + ExceptionFromLibrary.GetType().FullName.ToString() + " : " 
+                                + ExceptionFromLibrary.GetType().FullName + " : " 
                                 + ExceptionFromLibrary.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
@@ -830,7 +830,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ExceptionFromLibrary)
             {
                 Close();
-                ErrMsg = new StringBuilder(strFuncName + " : " + ExceptionFromLibrary.GetType().FullName.ToString() + " : " + ExceptionFromLibrary.Message);
+                ErrMsg = new StringBuilder(strFuncName + " : " + ExceptionFromLibrary.GetType().FullName + " : " + ExceptionFromLibrary.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
 
@@ -1243,7 +1243,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ExceptionFromLibrary)
             {
                 Close();
-                ErrMsg = new StringBuilder(strFuncName + " : " + ExceptionFromLibrary.GetType().FullName.ToString() + " : " + ExceptionFromLibrary.Message);
+                ErrMsg = new StringBuilder(strFuncName + " : " + ExceptionFromLibrary.GetType().FullName + " : " + ExceptionFromLibrary.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
 
             }
@@ -1671,7 +1671,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ExceptionFromLibrary)
             {
                 Close();
-                ErrMsg = new StringBuilder(strFuncName + " : " + ExceptionFromLibrary.GetType().FullName.ToString() + " : " + ExceptionFromLibrary.Message);
+                ErrMsg = new StringBuilder(strFuncName + " : " + ExceptionFromLibrary.GetType().FullName + " : " + ExceptionFromLibrary.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }

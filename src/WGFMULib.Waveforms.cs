@@ -187,7 +187,7 @@ namespace WGFMU_SAMPLE_Lib
                 // session. It is reported with GENERAL_EXCEPTION_ERROR and the exception's type
                 // name.
                 Close();
-                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }
@@ -342,7 +342,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ex)
             {
                 Close();
-                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }
@@ -484,7 +484,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ex)
             {
                 Close();
-                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }
@@ -700,7 +700,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ex)
             {
                 Close();
-                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }
@@ -826,7 +826,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ex)
             {
                 Close();
-                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }
@@ -949,7 +949,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ex)
             {
                 Close();
-                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }
@@ -1036,7 +1036,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ex)
             {
                 Close();
-                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }
@@ -1095,7 +1095,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception ex)
             {
                 Close();
-                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName.ToString() + " : " + ex.Message);
+                ErrMsg = new System.Text.StringBuilder(FuncName + " : " + ex.GetType().FullName + " : " + ex.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR,ErrMsg.ToString());
             }
         }

@@ -277,7 +277,7 @@ namespace WGFMU_SAMPLE_Lib
                     WGFMU.closeSession();
                 }
                 gpib.Close();
-                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -347,7 +347,7 @@ namespace WGFMU_SAMPLE_Lib
             }
             catch(Exception e)
             {
-                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -400,7 +400,7 @@ namespace WGFMU_SAMPLE_Lib
             }
             catch(Exception e)
             {
-                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -498,7 +498,7 @@ namespace WGFMU_SAMPLE_Lib
             {
                 // In this path Close runs before the message is built.
                 Close();
-                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -561,7 +561,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception e)
             {
                 Close();
-                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -601,7 +601,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception e)
             {
                 Close();
-                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -644,7 +644,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception e)
             {
                 Close();
-                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -693,7 +693,7 @@ namespace WGFMU_SAMPLE_Lib
             catch (Exception e)
             {
                 Close();
-                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }
@@ -760,7 +760,7 @@ int           Size,
             catch (Exception e)
             {
                 Close();
-                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
             finally
@@ -862,7 +862,7 @@ int           Size,
             catch (Exception e)
             {
                 Close();
-                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
             finally
@@ -911,7 +911,7 @@ int           Size,
             }
             catch (Exception e)
             {
-                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName.ToString() + " : " + e.Message);
+                this.ErrMsg = new StringBuilder(Caller + " : " + e.GetType().FullName + " : " + e.Message);
                 throw new WGFMULibException(GENERAL_EXCEPTION_ERROR, ErrMsg.ToString());
             }
         }

@@ -784,8 +784,7 @@ namespace WGFMU_SAMPLE_Lib
             try
             {
                 //SMUのエラーチェック
-                strErrMsg = "ERRX?";
-                ret = gpib.sendCmd(strErrMsg);
+                ret = gpib.sendCmd("ERRX?");
                 if ((ret < 0))
                 {
                     // A negative VISA return is passed on as the status code.

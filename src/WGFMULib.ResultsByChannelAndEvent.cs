@@ -724,7 +724,7 @@ namespace WGFMU_SAMPLE_Lib
             int[] MaxSizeCh = new int[ChList.Length];
 
 
-            int[] TotalBuffSize = new int[ChList.Length];
+            int[] ColumnCount = new int[ChList.Length];
             string[][] pattern;
             string[][] event_name;
             int[][] cycle;
@@ -780,9 +780,9 @@ namespace WGFMU_SAMPLE_Lib
                     }
 
                     // Each event takes two grid columns: time at j*2 and value at j*2+1.
-                    TotalBuffSize[i] = pattern[i].Length * 2;
+                    ColumnCount[i] = pattern[i].Length * 2;
 
-                    DATA[i].dataGridViewResult.ColumnCount = TotalBuffSize[i];
+                    DATA[i].dataGridViewResult.ColumnCount = ColumnCount[i];
 
                     DATA[i].dataGridViewResult.RowCount = MaxSizeCh[i];
                     DATA[i].Text = "Channel " + ChList[i].ToString();

@@ -53,7 +53,7 @@ namespace WGFMU_SAMPLE_Lib
             double ElapsedTime, ExpectedExcecutionTime;
 
             int AllCheck;
-            int[] ResultPoint, ResultCount, TotalResultCount, SearchPoint, RunCount, BLockRunCount;
+            int[] ResultPoint, ResultCount, TotalResultCount, SearchPoint, CompleteFlag, BLockRunCount;
 
             int PrePoint;
 
@@ -236,7 +236,7 @@ namespace WGFMU_SAMPLE_Lib
                 ResultCount = new int[ChList.Length];
                 TotalResultCount = new int[ChList.Length];
                 SearchPoint = new int[ChList.Length];
-                RunCount = new int[ChList.Length];
+                CompleteFlag = new int[ChList.Length];
                 BLockRunCount = new int[ChList.Length];
                 PrePoint = 0;
 
@@ -317,30 +317,30 @@ namespace WGFMU_SAMPLE_Lib
                                     PrePoint = SearchPoint[j];
                                     ResultCount[j] = 0;
 
-                                    if (PrePoint == BLockRunCount[j]) { RunCount[j] = 1; }
+                                    if (PrePoint == BLockRunCount[j]) { CompleteFlag[j] = 1; }
                                     else
                                     {
                                         if (PatternNames[j].Length == 0)
                                         {
-                                            RunCount[j] = 1;
+                                            CompleteFlag[j] = 1;
                                         }
                                         else
                                         {
-                                            RunCount[j] = 0;
+                                            CompleteFlag[j] = 0;
                                         }
                                     }
                                 }
                             }
                             else
                             {
-                                RunCount[j] = 1;
+                                CompleteFlag[j] = 1;
                             }
                         }
 
                         StatusCode = 0;
                         for (j = 0; j < ChList.Length; j++)
                         {
-                            StatusCode += RunCount[j];
+                            StatusCode += CompleteFlag[j];
                         }
 
                         if (StatusCode == ChList.Length)
@@ -367,7 +367,7 @@ namespace WGFMU_SAMPLE_Lib
                     for (j = 0; j < ChList.Length; j++)
                     {
                         PrePoint = 0;
-                        RunCount[j] = 0;
+                        CompleteFlag[j] = 0;
                     }
 
                     AllCheck = 0;
@@ -629,7 +629,7 @@ namespace WGFMU_SAMPLE_Lib
             string[][] BlockLabels = new string[ChList.Length][];
             string[][] BlockLabels2 = new string[ChList.Length][];
             int[][] BlockStart = new int[ChList.Length][];
-            double[][] fData = new double[ChList.Length][];
+            double[][] MeasureTimeEach = new double[ChList.Length][];
 
 
 
@@ -642,7 +642,7 @@ namespace WGFMU_SAMPLE_Lib
             double ElapsedTime, ExpectedExcecutionTime;
 
             int AllCheck;
-            int[] ResultPoint, ResultCount, TotalResultCount, SearchPoint, RunCount, BLockRunCount;
+            int[] ResultPoint, ResultCount, TotalResultCount, SearchPoint, CompleteFlag, BLockRunCount;
             int[] CountPerScan = new int[ChList.Length];
             int PrePoint;
 
@@ -757,9 +757,9 @@ namespace WGFMU_SAMPLE_Lib
                         }   // from 1.1.10-1
 
 
-                        fData[i] = new double[resultDataCount];
+                        MeasureTimeEach[i] = new double[resultDataCount];
 
-                        status = WGFMU.getPatternMeasureTimes(PatternNames[i][0],0, ref resultDataCount, fData[i]);
+                        status = WGFMU.getPatternMeasureTimes(PatternNames[i][0],0, ref resultDataCount, MeasureTimeEach[i]);
                         if (status < 0)
                         {
                             throw new WGFMULibException(status, "");
@@ -804,10 +804,10 @@ namespace WGFMU_SAMPLE_Lib
 
 
                         dataview[i].dataGridViewResult.Rows[0].HeaderCell.Value = "Time (s)";  // from 1.1.10-1
-                        for (j = 0; j < fData[i].Length; j++)
+                        for (j = 0; j < MeasureTimeEach[i].Length; j++)
                         {
-                            fData[i][j] = 1E-9 * Math.Round((fData[i][j] - BiasHold) / 1E-9);
-                            dataview[i].dataGridViewResult.Rows[j + 1].HeaderCell.Value = DoubleToTrimedString(fData[i][j]);  // from 1.1.10-1
+                            MeasureTimeEach[i][j] = 1E-9 * Math.Round((MeasureTimeEach[i][j] - BiasHold) / 1E-9);
+                            dataview[i].dataGridViewResult.Rows[j + 1].HeaderCell.Value = DoubleToTrimedString(MeasureTimeEach[i][j]);  // from 1.1.10-1
                         }
 
                         dataview[i].Show();
@@ -846,7 +846,7 @@ namespace WGFMU_SAMPLE_Lib
                 ResultCount = new int[ChList.Length];
                 TotalResultCount = new int[ChList.Length];
                 SearchPoint = new int[ChList.Length];
-                RunCount = new int[ChList.Length];
+                CompleteFlag = new int[ChList.Length];
                 BLockRunCount = new int[ChList.Length];
                 PrePoint = 0;
 
@@ -923,7 +923,7 @@ namespace WGFMU_SAMPLE_Lib
                                     {
                                         if (k == 0)
                                         {
-                                            dataview[j].dataGridViewResult[i, 0].Value = DoubleToTrimedString(PatternTime[j][i][0] - fData[j][0]);  // from 1.1.10-1
+                                            dataview[j].dataGridViewResult[i, 0].Value = DoubleToTrimedString(PatternTime[j][i][0] - MeasureTimeEach[j][0]);  // from 1.1.10-1
                                         }
 
                                         dataview[j].dataGridViewResult[i, PrePoint + k + 1].Value = DoubleToTrimedString(MeasValue[j][i][PrePoint + k]);  // from 1.1.10-1
@@ -933,30 +933,30 @@ namespace WGFMU_SAMPLE_Lib
                                     PrePoint = SearchPoint[j];
                                     ResultCount[j] = 0;
 
-                                    if (PrePoint == BLockRunCount[j]) { RunCount[j] = 1; }
+                                    if (PrePoint == BLockRunCount[j]) { CompleteFlag[j] = 1; }
                                     else
                                     {
                                         if (PatternNames[j].Length == 0)
                                         {
-                                            RunCount[j] = 1;
+                                            CompleteFlag[j] = 1;
                                         }
                                         else
                                         {
-                                            RunCount[j] = 0;
+                                            CompleteFlag[j] = 0;
                                         }
                                     }
                                 }
                             }
                             else
                             {
-                                RunCount[j] = 1;
+                                CompleteFlag[j] = 1;
                             }
                         }
 
                         StatusCode = 0;
                         for (j = 0; j < ChList.Length; j++)
                         {
-                            StatusCode += RunCount[j];
+                            StatusCode += CompleteFlag[j];
                         }
 
                         if (StatusCode == ChList.Length)
@@ -983,7 +983,7 @@ namespace WGFMU_SAMPLE_Lib
                     for (j = 0; j < ChList.Length; j++)
                     {
                         PrePoint = 0;
-                        RunCount[j] = 0;
+                        CompleteFlag[j] = 0;
                     }
 
                     AllCheck = 0;
@@ -996,7 +996,7 @@ namespace WGFMU_SAMPLE_Lib
 
 
 
-                NBTISaveResultsToFileByPattern(FileName, ref ChList, ref fData, ref BlockLabels, ref PatternTime, ref MeasValue);
+                NBTISaveResultsToFileByPattern(FileName, ref ChList, ref MeasureTimeEach, ref BlockLabels, ref PatternTime, ref MeasValue);
 
 
                 // **** Catch  instance of WGFMULibException and  Exception  when error opccurs in this function ******//

@@ -4,7 +4,7 @@ using System.Threading;
 using WGFMU_SAMPLE_Lib;
 using Xunit;
 
-// Jobs 9 to 14: the run and the ways its results come back.
+// The run and the ways its results come back.
 public class RunTests : TestBase
 {
     private int[] Channel101 = { 101 };

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using WGFMU_SAMPLE_Lib;
 using Xunit;
 
-// Jobs 1 to 4 and 16: settings helpers, session, self-calibration and self-test, channel setup, bias.
+// Settings helpers, session, self-calibration and self-test, channel setup, bias.
 public class SetupTests : TestBase
 {
     [Fact]

@@ -33,11 +33,11 @@ namespace WGFMU_SAMPLE_Lib
 			int i = 0;
 			double time = 0.0;
 
-			// TimeStamp is the base of the logarithmic spacing. Point i is placed at
+			// Base is the base of the logarithmic spacing. Point i is placed at
 			// InitialInterval*(10^(i/Unit) - 1) after the delay.
-			double TimeStamp = 10.0;
+			double Base = 10.0;
 			double Unit = 0.0;
-			double TotalDuration = 0.0;
+			double log_base = 0.0;
 			double MinimumIntervalTime = 0.0;
 
 			try 
@@ -71,13 +71,13 @@ namespace WGFMU_SAMPLE_Lib
 					{
 						Unit = 25.0;
 					}
-					// TotalDuration is the exponent step between points, 1/Unit. For example, with
+					// log_base is the exponent step between points, 1/Unit. For example, with
 					// Log10 it is 0.1, so every tenth point multiplies the offset term by 10.
-					TotalDuration = 1.0/Unit;
+					log_base = 1.0/Unit;
 					// The smallest gap is the one between points 0 and 1,
 					// InitialInterval*(10^(1/Unit) - 1). For example, with InitialInterval = 1e-6
 					// and Log10, 10^0.1 - 1 is about 0.2589, giving about 259 ns.
-					MinimumIntervalTime = InitialInterval*(Math.Pow(TimeStamp,TotalDuration) - 1.0);
+					MinimumIntervalTime = InitialInterval*(Math.Pow(Base,log_base) - 1.0);
 					// The gap is rounded to a 10 ns grid so the comparison and the error text use
 					// the same value the user sees. For example, 258.9 ns becomes 260 ns.
 					MinimumIntervalTime = 0.00000001 * Math.Round(MinimumIntervalTime/0.00000001);
@@ -93,8 +93,8 @@ namespace WGFMU_SAMPLE_Lib
 					// SamplingPoints adds no events.
 					for(i = 0; i < SamplingPoints; i++)
 					{
-						time = TotalDuration * i;
-						time = MeasurementDelay + InitialInterval*(Math.Pow(TimeStamp,time) - 1.0);
+						time = log_base * i;
+						time = MeasurementDelay + InitialInterval*(Math.Pow(Base,time) - 1.0);
 						// For a single point the interval argument has no spacing effect, so
 						// AveragingTime is passed in that position as well.
 						Status  = WGFMU.setMeasureEvent(PatternName, MeasEventName , time ,1, AveragingTime,AveragingTime,RawData); 
@@ -828,8 +828,8 @@ namespace WGFMU_SAMPLE_Lib
 			int Status = 0;
 			string StrFunctionName = "CreateStaircaseSweepSource";
 			double Initial_V,InitialHold,InitialToStartTransient,Start_Hold,StartV0;
-			double StopV0,Rise,Dwell,SweepTermHold,Termination,TerminationHold;
-			double StopToTermTransient0,StartHold0,HoldTermination,TerminationV,SweepOrigin;
+			double StopV0,Rise,Dwell,AveragingTime0,StepDelay0,TerminationHold;
+			double StopToTermTransient0,MeasDelay0,HoldTermination,TerminationV,SweepOrigin;
 			int StepNum0;
 			string PatternN = "";
 			string EventN = "";
@@ -891,7 +891,7 @@ namespace WGFMU_SAMPLE_Lib
 					// Interval from SetSweepMeasEvent, which keeps each measurement locked to its
 					// step. For example, 1+2+1-0.1 µs gives a 3.9 µs flat part.
 					Dwell = MeasDelay+AveragingTime+StepDelay-StepRise; 
-					Termination = StepDelay;
+					StepDelay0 = StepDelay;
 					TerminationV = TermV;
 					StopToTermTransient0 = StopToTermTransient;
 					// A positive OutputSequenceDelay is added to the start and termination holds.
@@ -919,15 +919,15 @@ namespace WGFMU_SAMPLE_Lib
 						TerminationHold = TermHold +  -1.0*OutputSequenceDelay;
 					}
 					// MeasDelay and AveragingTime are passed as the delay and averaging for the
-					// measurement event. Termination (StepDelay) completes the step period.
-					StartHold0 = MeasDelay;
-					SweepTermHold = AveragingTime;
+					// measurement event. StepDelay completes the step period.
+					MeasDelay0 = MeasDelay;
+					AveragingTime0 = AveragingTime;
 					CreateStairecaseSweepWaveform(PatternN,Initial_V,InitialHold,InitialToStartTransient,Start_Hold,StartV0,StopV0,StepNum0,
 						Rise,Dwell,HoldTermination,StopToTermTransient0,TerminationV,TerminationHold);
 					
 					if(MeasEnable == 1)
 					{
-						SetSweepMeasEvent(PatternN,EventN,SweepOrigin,StepNum0,StartHold0,SweepTermHold,Termination,RawData);
+						SetSweepMeasEvent(PatternN,EventN,SweepOrigin,StepNum0,MeasDelay0,AveragingTime0,StepDelay0,RawData);
 						MeasOrigin = SweepOrigin;
 					}
 				}
@@ -947,7 +947,7 @@ namespace WGFMU_SAMPLE_Lib
 					StepNum0 = StepNum;
 					Rise = StepRise;
 					Dwell = MeasDelay+AveragingTime+StepDelay-StepRise; 
-					Termination = StepDelay;
+					StepDelay0 = StepDelay;
 					// The forward half ends at StopV with no termination ramp or hold, so the
 					// reverse half can start from the same level without a jump.
 					TerminationV = StopV;
@@ -967,14 +967,14 @@ namespace WGFMU_SAMPLE_Lib
 						SweepOrigin = (InitHold+InitToStartTransient-OutputSequenceDelay+Hold);
 						HoldTermination = 0.0;
 					}
-					StartHold0 = MeasDelay;
-					SweepTermHold = AveragingTime;
+					MeasDelay0 = MeasDelay;
+					AveragingTime0 = AveragingTime;
 					CreateStairecaseSweepWaveform(FwdPatternN,Initial_V,InitialHold,InitialToStartTransient,Start_Hold,StartV0,StopV0,StepNum0,
 						Rise,Dwell,HoldTermination,StopToTermTransient0,TerminationV,TerminationHold);
 
 					if(MeasEnable == 1)
 					{
-						SetSweepMeasEvent(FwdPatternN,FwdEventN,SweepOrigin,StepNum0,StartHold0,SweepTermHold,Termination,RawData);
+						SetSweepMeasEvent(FwdPatternN,FwdEventN,SweepOrigin,StepNum0,MeasDelay0,AveragingTime0,StepDelay0,RawData);
 						// MeasOrigin reports only the forward sweep's origin. The reverse origin
 						// is relative to the start of its own pattern.
 						MeasOrigin = SweepOrigin;
@@ -992,7 +992,7 @@ namespace WGFMU_SAMPLE_Lib
 					StepNum0 = StepNum;
 					Rise = StepRise;
 					Dwell = MeasDelay+AveragingTime+StepDelay-StepRise; 
-					Termination = StepDelay;
+					StepDelay0 = StepDelay;
 					TerminationV = TermV;
 					TerminationHold = TermHold;
 					StopToTermTransient0 = StopToTermTransient;
@@ -1013,14 +1013,14 @@ namespace WGFMU_SAMPLE_Lib
 					// The reverse origin is measured from the start of the Rev pattern, which is
 					// why it is just DualSweepDelay.
 					SweepOrigin = (DualSweepDelay);
-					StartHold0 = MeasDelay;
-					SweepTermHold = AveragingTime;
+					MeasDelay0 = MeasDelay;
+					AveragingTime0 = AveragingTime;
 					CreateStairecaseSweepWaveform(RevPatternN,Initial_V,InitialHold,InitialToStartTransient,Start_Hold,StartV0,StopV0,StepNum0,
 						Rise,Dwell,HoldTermination,StopToTermTransient0,TerminationV,TerminationHold);
 
 					if(MeasEnable == 1)
 					{
-						SetSweepMeasEvent(RevPatternN,RevEventN,SweepOrigin,StepNum0,StartHold0,SweepTermHold,Termination,RawData);
+						SetSweepMeasEvent(RevPatternN,RevEventN,SweepOrigin,StepNum0,MeasDelay0,AveragingTime0,StepDelay0,RawData);
 					}
 
 					// Merging joins Rev after Fwd into PatternName.
